@@ -1,0 +1,29 @@
+namespace StudioMobile.Helpers
+{
+    /// <summary>
+    /// Class that contains properties for a line in a cell (or Top/Bottom text line)
+    /// </summary>
+    public class LineProperties
+    {
+        /// <summary>
+        /// Font Family 
+        /// </summary>
+        /// <value>The name of the font.</value>
+        public string FontFamily { get; set; }
+        /// <summary>
+        /// Font Attributes
+        /// </summary>
+        /// <value>The font attributes.</value>
+        public Xamarin.Forms.FontAttributes FontAttributes { get; set; }
+        /// <summary>
+        /// Font Color
+        /// </summary>
+        /// <value>The C.</value>
+        public Xamarin.Forms.Color C { get; set; }
+        /// <summary>
+        /// Font Size
+        /// </summary>
+        /// <value>The size of the font.</value>
+        public double FontSize { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace StudioMobile {
+    /// <summary>
+    /// Entry subtype for search fields.
+    /// </summary>
+    public class SwSearchEntry : SwEntry {
+        public SwSearchEntry() : base() {
+        }
+    }
+}
