@@ -9,9 +9,7 @@ namespace StudioMobile
     using StudioMobile.Views.Login;
     using StudioMobile.Helpers;
     using StudioMobile.ViewModels;
-    using StudioMobile.Data;
     using Newtonsoft.Json.Linq;
-    using StudioMobile.Data.MobileDatabaseTableDefinitions;
     using StudioMobile.Models;
 
 

@@ -45,7 +45,7 @@ namespace StudioMobile
             imgStudio.ScaleTo(GlobalFunctions.ReturnScaleFactorForImages());
             imgStudio.Margin = new Thickness(0, 8, 0, Device.RuntimePlatform == "iOS" ? 15 : 15);
             // Each tap on the logo counts toward the four-tap developer-mode toggle.
-            imgStudio.GestureRecognizers.Add(new TapGestureRecognizer {Command = new Command(delegate
+            imgStudio.GestureRecognizers.Add(new TapGestureRecognizer {Command = new Command(delegate ()
             {
                 EnableDeveloperMode();
             })});
@@ -141,7 +141,7 @@ namespace StudioMobile
             //Need to Update Permissions?
             if (App.Permissions.LicensePermissionsUpdated)
             {
-                if (App.Permissions.PermissionsUpdated == AppPermissions.PermissionStatus.New)
+                if (App.Permissions.PermissionsUpdated == AppPermissions.PermissionStatus.NotUpdated)
                 {
                     await Task.Run(delegate
                     {
@@ -287,7 +287,7 @@ namespace StudioMobile
             }
             else if (strType == Resx.AppResources.typeSettings)
             {
-                await Navigation.PushAsync(new Views.Settings.MainSettings());
+                await Navigation.PushAsync(new Views.Settings.MainSettings(false));
             }
             else if (strType == Resx.AppResources.typeDebugLogs)
             {

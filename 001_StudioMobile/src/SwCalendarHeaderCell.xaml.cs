@@ -57,7 +57,7 @@ namespace StudioMobile
             base.InitializeComponents();
             // ItemTapped is read at tap time, so a handler assigned after construction still
             // receives taps.
-            _tapGestureRecognizer = new Command(delegate {
+            _tapGestureRecognizer = new Command(delegate () {
                 if (ItemTapped != null)
                 {
                     // The date string is passed as the tapped item so the handler knows which day

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using StudioMobile.Helpers;
-using SilverWidgets;
 using StudioMobile.ViewModels;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using StudioMobile.Helpers;
-using SilverWidgets;
 
 namespace StudioMobile
 {

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using StudioMobile.Helpers;
-using SilverWidgets;
 
 namespace StudioMobile
 {

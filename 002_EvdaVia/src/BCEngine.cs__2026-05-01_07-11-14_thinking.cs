@@ -1,4 +1,5 @@
 using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Modes;
 using Org.BouncyCastle.Crypto.Paddings;
 using Org.BouncyCastle.Crypto.Parameters;
 using EvdaVia;
@@ -46,8 +47,8 @@ namespace EvdaVia
             try
             {
                 _cipher = _padding == null ?
-                    new PaddedBufferedBlockCipher(_blockCipher) :
-                    new PaddedBufferedBlockCipher(_blockCipher, _padding);
+                    new PaddedBufferedBlockCipher(new EcbBlockCipher(_blockCipher)) :
+                    new PaddedBufferedBlockCipher(new EcbBlockCipher(_blockCipher), _padding);
 
                 byte[] keyBytes = _encoding.GetBytes(key);
                 _cipher.Init(forEncrypt, new KeyParameter(keyBytes));

@@ -7,7 +7,6 @@ using EvdaVia.DynamicObjects;
 using EvdaVia.MobileWebService;
 using System;
 using Xamarin.Forms;
-using EvdaVia.FileTypes;
 
 namespace StudioMobile.Helpers
 {

@@ -729,6 +729,14 @@ namespace StudioMobile.Helpers
         }
 
         /// <summary>
+        /// Returns a property's value as trimmed text, or strDefault when the value is null.
+        /// </summary>
+        public static string ReturnValueFromItem(SwQtDynamicPropertyInstance prop, string strDefault = "")
+        {
+            return prop.GetValue() != null ? prop.GetValue().ToString().Trim() : strDefault;
+        }
+
+        /// <summary>
         /// Updates a value in any ListViewItem from passed in objProperties dictionary.
         /// </summary>
         /// <param name="listProps"></param>

@@ -3,14 +3,8 @@ using Xamarin.Forms;
 
 namespace StudioMobile.Helpers
 {
-    public class LineProperties
+    public partial class LineProperties
     {
-        public string FontFamily { get; set;}
-
-        public FontAttributes FontAttributes { get; set; }
-
-        public double FontSize { get; set; }
-
         public LineProperties ()
         {
             Font retFont = GlobalFunctions.ReturnSystemFont ();

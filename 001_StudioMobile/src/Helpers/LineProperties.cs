@@ -3,7 +3,7 @@ namespace StudioMobile.Helpers
     /// <summary>
     /// Class that contains properties for a line in a cell (or Top/Bottom text line)
     /// </summary>
-    public class LineProperties
+    public partial class LineProperties
     {
         /// <summary>
         /// Font Family 

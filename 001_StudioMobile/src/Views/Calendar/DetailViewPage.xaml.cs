@@ -211,8 +211,7 @@ namespace StudioMobile.Views.Calendar
                     case Device.Android:
                         Device.OpenUri(new Uri(String.Format("geo:0,0?q={0}", System.Net.WebUtility.UrlEncode(evt.Item.ToString()))));
                         break;
-                    case Device.Windows:
-                    case Device.WinPhone:
+                    case Device.UWP:
                         Device.OpenUri(new Uri(String.Format("bingmaps:?where={0}", Uri.EscapeDataString(evt.Item.ToString()))));
                         break;
                 }

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 using static StudioMobile.Helpers.DataFunctions;
-using static EvdaVia.DynamicObjects;
+using EvdaVia.DynamicObjects;
 using static StudioMobile.Helpers.GlobalFunctions;
 
 namespace StudioMobile.Views.Equipment
@@ -93,7 +93,7 @@ namespace StudioMobile.Views.Equipment
 			try
 			{
 				// Create a list where we can populate new objects that we create
-				List<SwQtDynamicObject> data = await LoadDynamicDataDynamicProperty(strSQL, null, AlternateAddItem);
+				List<SwQtDynamicObject> data = await LoadDynamicDataDynamicProperty(strSQL, null, AlternateAddItem, null, null);
 
 				// Get the dynamic data list...
 				List<string> ls = new List<string>();
@@ -150,7 +150,7 @@ namespace StudioMobile.Views.Equipment
 
 				// Checked stores "1" and an unset three-state switch stores "". Every other state
 				// stores "0". This matches the read side, where only "1" counts as Not Serviced.
-				if (editCell.SwitchValue == SwSwitchCell.eSwitchValue.Checked)
+				if (editCell.SwitchValue == SwSwitchCell.eSwitchValue.True)
 				{
 					UpdateValue(
 						 this.selectedItem.Properties, editCell.PropertyName, "1");
@@ -217,8 +217,8 @@ namespace StudioMobile.Views.Equipment
 						// 1. Equiment category
 						TableSection tbsCat = new TableSection(AppResources.tblsecEquipCat);
 
-						pckCategoryA = new SwPickerCell(AppResources.lblCategory);
-						pckCategoryB = new SwPickerCell("");
+						pckCategoryA = new SwPickerCell(AppResources.lblCategory) { PropertyName = "EqCategoryA" };
+						pckCategoryB = new SwPickerCell("") { PropertyName = "EqCategoryB" };
 
 						// When there is a parent item, the category fields are read from the
 						// parent's properties. Edits, however, are always written into
@@ -314,9 +314,10 @@ namespace StudioMobile.Views.Equipment
 								AppResources.lblNotServiced)
 							{
 								SwitchType = SwSwitchCell.eSwitchType.TwoState,
+								PropertyName = "IsNotServiced",
 								SwitchValue =
 									(ReturnDataFromListItem(selectedItem.Properties, "IsNotServiced", "0") == "1") ?
-									SwSwitchCell.eSwitchValue.Checked : SwSwitchCell.eSwitchValue.Unchecked,
+									SwSwitchCell.eSwitchValue.True : SwSwitchCell.eSwitchValue.False,
 								ImageDictionary = App.CurrentData.ResourceIcons,
 								Toggled = SwitchValueChanged
 							});

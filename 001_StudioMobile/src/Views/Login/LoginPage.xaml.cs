@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using StudioMobile.Helpers;
 using StudioMobile.MobileService;
 using EvdaVia;
-using EvdaVia.Database;
 using EvdaVia.DynamicObjects;
 using EvdaVia.MobileWebService;
 using StudioMobile.Resx;
@@ -13,7 +12,6 @@ using System.Threading.Tasks;
 using StudioMobile.Views;
 using StudioMobile.Views.Settings;
 using StudioMobile.Views.Miscellaneous;
-using EvdaVia.Utilites;
 
 namespace StudioMobile.Views.Login
 {

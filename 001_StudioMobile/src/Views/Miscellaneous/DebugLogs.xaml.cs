@@ -40,12 +40,12 @@ namespace StudioMobile.Views.Miscellaneous {
 			foreach (ErrorItem error in ErrorItem.GetAllRecords())
 			{
 				ItemViewModel viewModel = new ItemViewModel();
-				viewModel.TextLines.Add(new CalendarTextLine(string.Format("Timestamp: {0} (UTC)", error.ErrorTimestamp), new LineProperties { FontSize = EvdaVia.SwLabel.ReturnFontSizeFromEnum(EvdaVia.SwLabel.eTextSize.Medium) }, false));
-				viewModel.TextLines.Add(new CalendarTextLine(string.Format("Info: {0}", error.ErrorInformation), new LineProperties { FontSize = EvdaVia.SwLabel.ReturnFontSizeFromEnum(EvdaVia.SwLabel.eTextSize.Medium) }, false));
+				viewModel.TextLines.Add(new CalendarTextLine(string.Format("Timestamp: {0} (UTC)", error.ErrorTimestamp), new LineProperties { FontSize = SwLabel.ReturnFontSizeFromEnum(SwLabel.eTextSize.Medium) }, false));
+				viewModel.TextLines.Add(new CalendarTextLine(string.Format("Info: {0}", error.ErrorInformation), new LineProperties { FontSize = SwLabel.ReturnFontSizeFromEnum(SwLabel.eTextSize.Medium) }, false));
 				// Only an exactly empty value skips the Data line.
 				if (error.ErrorExtraData != string.Empty)
 				{
-					viewModel.TextLines.Add(new CalendarTextLine(string.Format("Data: {0}", error.ErrorExtraData), new LineProperties { FontSize = EvdaVia.SwLabel.ReturnFontSizeFromEnum(EvdaVia.SwLabel.eTextSize.Medium) }, false));					
+					viewModel.TextLines.Add(new CalendarTextLine(string.Format("Data: {0}", error.ErrorExtraData), new LineProperties { FontSize = SwLabel.ReturnFontSizeFromEnum(SwLabel.eTextSize.Medium) }, false));					
 				}
 				mainSection.Add(new SwCalendarItemCell(viewModel, -1));
 				hasLogs = true;
@@ -64,8 +64,8 @@ namespace StudioMobile.Views.Miscellaneous {
 			foreach (LogRecord log in GlobalFunctions.CurrentDebugLogs.GetRecords())
 			{
 				ItemViewModel viewModel = new ItemViewModel();
-				viewModel.TextLines.Add(new CalendarTextLine(string.Format("Timestamp: {0} (UTC)", log.RecordTimeStamp), new LineProperties { FontSize = EvdaVia.SwLabel.ReturnFontSizeFromEnum(EvdaVia.SwLabel.eTextSize.Medium) }, false));
-				viewModel.TextLines.Add(new CalendarTextLine(string.Format("Info: {0}", log.RecordInfo), new LineProperties { FontSize = EvdaVia.SwLabel.ReturnFontSizeFromEnum(EvdaVia.SwLabel.eTextSize.Medium) }, false));
+				viewModel.TextLines.Add(new CalendarTextLine(string.Format("Timestamp: {0} (UTC)", log.RecordTimeStamp), new LineProperties { FontSize = SwLabel.ReturnFontSizeFromEnum(SwLabel.eTextSize.Medium) }, false));
+				viewModel.TextLines.Add(new CalendarTextLine(string.Format("Info: {0}", log.RecordInfo), new LineProperties { FontSize = SwLabel.ReturnFontSizeFromEnum(SwLabel.eTextSize.Medium) }, false));
 				mainSection.Add(new SwCalendarItemCell(viewModel, -1));
 				hasLogs = true;
 			}

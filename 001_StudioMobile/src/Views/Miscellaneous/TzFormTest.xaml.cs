@@ -11,7 +11,6 @@ using StudioMobile.Helpers;
 using StudioMobile.MobileService;
 using EvdaVia;
 using EvdaVia.MobileWebService;
-using EvdaVia.Prism;
 
 namespace StudioMobile.Views.Miscellaneous
 {

@@ -1,7 +1,6 @@
 using StudioMobile.Helpers;
 using StudioMobile.MobileService;
 using Xamarin.Forms;
-using ExportEffectTest;
 using EvdaVia.MobileWebService;
 using StudioMobile.Resx;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using StudioMobile.Helpers;
-using StudioMobile.MobileSettings;
 using EvdaVia.MobileWebService;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

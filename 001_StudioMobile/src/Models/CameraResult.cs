@@ -1,0 +1,9 @@
+namespace StudioMobile.Models
+{
+    /// <summary>
+    /// The result of IPhoneFunctions.TakePicture.
+    /// </summary>
+    public class CameraResult
+    {
+    }
+}
