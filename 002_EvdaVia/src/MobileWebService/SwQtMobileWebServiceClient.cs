@@ -46,7 +46,8 @@ namespace EvdaVia.MobileWebService
             {
                 lock (asyncState.Lock)
                 {
-                    System.Threading.Monitor.Wait(asyncState.Lock);
+                    while (!asyncState.IsCompleted)
+                        System.Threading.Monitor.Wait(asyncState.Lock);
                 }
             });
 
@@ -203,6 +204,12 @@ namespace EvdaVia.MobileWebService
             public object Lock { get; } = new object();
 
             /// <summary>
+            /// Gets or sets whether the call has completed; the waiter checks it, so a callback that
+            /// pulses before the wait begins is not missed.
+            /// </summary>
+            public bool IsCompleted { get; protected set; }
+
+            /// <summary>
             /// Completes the async method call.
             /// </summary>
             /// <param name="asyncResult">The async result.</param>
@@ -218,6 +225,7 @@ namespace EvdaVia.MobileWebService
                     {
                         Exception = ex;
                     }
+                    IsCompleted = true;
                     System.Threading.Monitor.Pulse(Lock);
                 }
             }
@@ -253,6 +261,7 @@ namespace EvdaVia.MobileWebService
                     {
                         Exception = ex;
                     }
+                    IsCompleted = true;
                     System.Threading.Monitor.Pulse(Lock);
                 }
             }
