@@ -99,7 +99,7 @@ namespace EvdaVia
         {
             try
             {
-                return values.Value<string>(valueName);
+                return values.Value<string>(valueName) ?? string.Empty;
             }
             catch (Exception)
             { }
@@ -114,6 +114,10 @@ namespace EvdaVia
                     return ePushMessageType.DataAlert;
                 case "LIC":
                     return ePushMessageType.LicenseIssue;
+                case "OUT":
+                    return ePushMessageType.DeviceLogout;
+                case "POP":
+                    return ePushMessageType.AlertPopup;
                 default:
                     return ePushMessageType.Message;
             }
@@ -127,6 +131,10 @@ namespace EvdaVia
                     return "dat";
                 case ePushMessageType.LicenseIssue:
                     return "lic";
+                case ePushMessageType.DeviceLogout:
+                    return "out";
+                case ePushMessageType.AlertPopup:
+                    return "pop";
                 default:
                     return "msg";
             }

@@ -190,6 +190,7 @@ namespace StudioMobile.ViewModels
 				this.WorkOrderDescription = GlobalFunctions.ReturnDataFromListItem(dataObject, "WorkOrderDescription", "");
 				this.JobName = GlobalFunctions.ReturnDataFromListItem (dataObject, "JobName", "");
 				this.JobNumber = GlobalFunctions.ReturnDataFromListItem (dataObject, "JobNumber", "");
+				this.TaskCode = GlobalFunctions.ReturnDataFromListItem (dataObject, "TaskCode", "");
 				this.CustomerName = GlobalFunctions.ReturnDataFromListItem (dataObject, "CustomerName", "");
 				this.Address1 = GlobalFunctions.ReturnDataFromListItem (dataObject, "Address1", "");
 				this.Address2 = GlobalFunctions.ReturnDataFromListItem (dataObject, "Address2", "");

@@ -146,7 +146,7 @@ namespace StudioMobile.Views.Equipment
 			EquipmentItem newEq = new EquipmentItem();
 			// A missing EqListItemID gives an empty string, and long.Parse throws on it.
 			newEq.ItemID = long.Parse(GlobalFunctions.ReturnDataFromListItem(dynObj, "EqListItemID", ""));
-			newEq.ParentID = long.Parse (GlobalFunctions.ReturnDataFromListItem (dynObj, "ParentItemId", "0"));
+			newEq.ParentID = long.Parse (GlobalFunctions.ReturnDataFromListItem (dynObj, "ParentItemID", "0"));
 			newEq.Properties = dynObj;
 			newEq.IsGroup = GlobalFunctions.ReturnDataFromListItem (dynObj, "IsGroup", "false").ToUpper() == "TRUE";
 			// The joined text is blanked when HasValidCharactersAndNumbers rejects it, for example
