@@ -329,9 +329,9 @@ namespace StudioMobile
             base.OnPropertyChanged(propertyName);
 
             // Check if a value shown in the layout changed
-            if(propertyName == "FileName" || 
+            if(propertyName == "FileProjectName" || 
                propertyName == "FileSize" || 
-               propertyName == "FileModified" ||
+               propertyName == "FileProjectModified" ||
                propertyName == "CellContentType" || 
                propertyName == "ChangeLayoutOnTablets")
             {
