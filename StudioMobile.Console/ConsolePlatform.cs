@@ -106,6 +106,10 @@ namespace StudioMobile.ConsoleHost
         {
             Init();
             MainThreadContext.ForgetAsyncOperations();
+            if (Phone.IsLoadingOverlayOn())
+            {
+                Phone.HideProgressOverlay();
+            }
             App app = new App();
             RendererStandIn.Attach(app);
             app.SendStart();

@@ -25,6 +25,8 @@ namespace StudioMobile.ConsoleHost
 
     internal static class ScreenText
     {
+        static int _intTappableImages;
+
         /// <summary>
         /// The element's children as a renderer sees them: table cells, list rows, a cell's view, else
         /// its logical children.
@@ -94,6 +96,7 @@ namespace StudioMobile.ConsoleHost
         internal static List<Shown> Collect(Page page)
         {
             List<Shown> list = new List<Shown>();
+            _intTappableImages = 0;
             Walk(page, null, list);
             return list;
         }
@@ -142,7 +145,8 @@ namespace StudioMobile.ConsoleHost
             List<Element> children = Children(element).Where(c => !(c is VisualElement v) || v.IsVisible).ToList();
             for (int i = 0; i < children.Count; i++)
             {
-                Label label = i > 0 ? children[i - 1] as Label : null;
+                // The first child of a layout keeps the caption before the layout (a picker cell's).
+                Label label = i > 0 ? children[i - 1] as Label : caption;
                 Element next = i + 1 < children.Count ? children[i + 1] : null;
                 // A label just before an unnamed entry or picker, or before a switch, is its caption.
                 bool blnIsCaption = children[i] is Label && (next is Switch || ((next is Entry || next is Editor || next is Picker) && next.StyleId == null));
@@ -187,8 +191,13 @@ namespace StudioMobile.ConsoleHost
                     string strSelected = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "-";
                     shown.Line = $"[picker {strId}] {strSelected} (items: {string.Join(" | ", picker.Items)})";
                     return shown;
-                case Image _:
+                case Image image:
                     shown.Kind = "image";
+                    // A tappable image without a name (a cell's menu button) is named by its number.
+                    if (shown.Name == null && image.GestureRecognizers.Count > 0)
+                    {
+                        shown.Name = "#" + ++_intTappableImages;
+                    }
                     shown.Line = $"[image {shown.Name}]";
                     return shown.Name == null ? null : shown;
             }
