@@ -89,6 +89,7 @@ namespace StudioMobile.ConsoleHost
             Device.PlatformServices = services;
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(services);
+            DependencyService.RegisterSingleton<IDispatcherProvider>(new DispatcherStandIn());
             DependencyService.RegisterSingleton<ISQLite>(Database);
             DependencyService.RegisterSingleton<IPhoneFunctions>(Phone);
             DependencyService.RegisterSingleton<IFileSystem>(new FileSystemStandIn());

@@ -58,7 +58,7 @@ namespace StudioMobile.ConsoleHost
             }
             if (element is VisualElement visual && !visual.IsPlatformEnabled)
             {
-                visual.IsPlatformEnabled = true;
+                DispatcherStandIn.Shown(visual);
             }
             Hook(element);
             foreach (Element child in ScreenText.Children(element).ToList())
