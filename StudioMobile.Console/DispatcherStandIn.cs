@@ -28,9 +28,9 @@ namespace StudioMobile.ConsoleHost
         internal static void Shown(VisualElement element)
         {
             List<Action> lstWaiting;
+            element.IsPlatformEnabled = true;
             lock (Waiting)
             {
-                element.IsPlatformEnabled = true;
                 if (!Waiting.TryGetValue(element, out lstWaiting))
                 {
                     return;
