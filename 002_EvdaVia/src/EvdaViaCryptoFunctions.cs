@@ -51,7 +51,7 @@ namespace EvdaVia
                 if (returnType == HashReturnType.Base64)
                     strReturn = System.Convert.ToBase64String(btResult);
                 else
-                    strReturn = System.Text.Encoding.Unicode.GetString(btResult,0,btResult.Length);
+                    strReturn = Org.BouncyCastle.Utilities.Encoders.Hex.ToHexString(btResult);
             }
             return strReturn;
         }

@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PushNotification.Plugin.Abstractions;
 using System;
@@ -66,13 +67,13 @@ namespace EvdaVia
             if (DeviceToken != string.Empty)
                 strCarrier += $",\"devtoken\":\"{DeviceToken}\"";
             if (MsgData != string.Empty)
-                strCarrier += $",\"data\":\"{MsgData}\"";
+                strCarrier += $",\"data\":{JsonConvert.ToString(MsgData)}";
             strCarrier += "}";
 
             if (type == DeviceType.iOS)
             {
                 if (MsgType == ePushMessageType.Message)
-                    strCarrier = $"{{\"aps\":{{\"alert\":{{\"body\":\"{MsgData}\"}}, \"content-available\":1}},\"CustomData\":{strCarrier}}}";
+                    strCarrier = $"{{\"aps\":{{\"alert\":{{\"body\":{JsonConvert.ToString(MsgData)}}}, \"content-available\":1}},\"CustomData\":{strCarrier}}}";
                 else
                     strCarrier = $"{{\"aps\":{{\"content-available\":1}},\"CustomData\":{strCarrier}}}";
             }
@@ -89,7 +90,7 @@ namespace EvdaVia
             if (DeviceToken != string.Empty)
                 strCarrier += $",\"devtoken\":\"{DeviceToken}\"";
             if (MsgData != string.Empty)
-                strCarrier += $",\"data\":\"{MsgData}\"";
+                strCarrier += $",\"data\":{JsonConvert.ToString(MsgData)}";
             strCarrier += "}";
 
             return strCarrier;

@@ -37,6 +37,18 @@ namespace StudioMobile.Tests
             Assert.Contains("[alert] Logged Out: ", strScreen);
         }
 
+        [Fact]
+        public void MessagesKeepQuotedDataAndTokensAreHashedToHex()
+        {
+            SwMobilePushMessage message = new SwMobilePushMessage(JObject.Parse("{\"type\":\"msg\",\"data\":\"Say |%|hi|%| \\\\ bye\"}"), DeviceType.Android);
+            Assert.Equal("Say \"hi\" \\ bye", message.MsgData);
+            Assert.Equal(message.MsgData, message.BuildAsOutboundMessage(DeviceType.Android).Value<string>("data"));
+            Assert.Equal(message.MsgData, message.BuildAsOutboundMessage(DeviceType.iOS)["aps"]["alert"].Value<string>("body"));
+            Assert.Equal(message.MsgData, new SwMobilePushMessage("token", message.BuildForDatabaseStorage()).MsgData);
+
+            Assert.Equal("ddaf35a193617abacc417349ae20413112e6fa4e89a97ea20a9eeee64b55d39a2192992a274fc1a836ba3c23a3feebbd454d4423643ce80e2a9ac94fa54ca49f", EvdaViaCryptoFunctions.SHA512String("abc"));
+        }
+
         /// <summary>
         /// The console command that delivers the message as the Android push service would, with a new
         /// message id (the listener remembers the ids it has seen).
