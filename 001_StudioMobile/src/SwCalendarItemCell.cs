@@ -170,7 +170,8 @@ namespace StudioMobile
 
 			// Only these names trigger a full rebuild; any other property change leaves the
 			// current view in place.
-			if((propertyName == "TextLines")
+			if((propertyName == "CalendarItem")
+				|| (propertyName == "TextLines")
 				|| (propertyName == "TextLine1")
 				|| (propertyName == "TextLine2")
 				|| (propertyName == "TextLine3")

@@ -379,8 +379,8 @@ namespace StudioMobile
                 {
                     img.Source = GlobalFunctions.LoadImage(this.CellImage);
                     // ScaleTo animates over 250 ms, so the icon grows to the platform scale factor
-                    // after the cell appears. CellImageScale is not read here.
-                    img.ScaleTo(GlobalFunctions.ReturnScaleFactorForImages(), 250);
+                    // times CellImageScale after the cell appears.
+                    img.ScaleTo(GlobalFunctions.ReturnScaleFactorForImages() * CellImageScale, 250);
                     // Margins of 5 on the left and 15 on the right separate the icon from the cell
                     // edge and from the text column.
                     img.Margin = new Thickness(5, 0, 15, 0);
@@ -398,7 +398,7 @@ namespace StudioMobile
                 try
                 {
                     img.Source = this.CellImageSource;
-                    img.ScaleTo(GlobalFunctions.ReturnScaleFactorForImages(), 250);
+                    img.ScaleTo(GlobalFunctions.ReturnScaleFactorForImages() * CellImageScale, 250);
                     img.Margin = new Thickness(5, 0, 15, 0);
                     stkLayout.Children.Add(img);
 
@@ -537,6 +537,7 @@ namespace StudioMobile
         /// <param name="propertyName">Property name.</param>
         protected override void OnPropertyChanged(string propertyName = null)
         {
+            base.OnPropertyChanged(propertyName);
             // Rebuilds are skipped until the constructor finishes, and a null name cannot be
             // matched against any of the watched properties.
             if (IsLoading) return;
@@ -544,7 +545,8 @@ namespace StudioMobile
             //List ALL properties here that you want to trigger a needs to rebuild event
             if (propertyName.Contains("TextLine")
                 || propertyName == "CellImage"
-                || propertyName=="CellImageSource")
+                || propertyName=="CellImageSource"
+                || propertyName=="HeightRequested")
             {
                 // Each matching change builds a new layout from scratch. Setting several lines in
                 // a row therefore rebuilds once per property.

@@ -144,6 +144,7 @@ namespace StudioMobile
                 lblValue.HorizontalOptions = LayoutOptions.EndAndExpand;
                 lblValue.VerticalOptions = LayoutOptions.FillAndExpand;
                 lblLabel.Margin = new Thickness(0, 0, 10, 0);
+                lblValue.Margin = new Thickness(0);
             }
             else 
             {
@@ -151,14 +152,15 @@ namespace StudioMobile
                 lblLabel.VerticalOptions = LayoutOptions.Start;
                 lblValue.HorizontalOptions = LayoutOptions.FillAndExpand;
                 lblValue.VerticalOptions = LayoutOptions.FillAndExpand;
+                lblLabel.Margin = new Thickness(0);
                 lblValue.Margin = new Thickness(10, 0, 0, 0);
 
             }
 
             // A literal two-character backslash-n in the text becomes a real line break. This only
             // happens here; a plain LabelText or ValueText change sets the text exactly as given.
-            SetLabelText(LabelText.Replace(@"\n", System.Environment.NewLine));
-            SetValueText(ValueText.Replace(@"\n", System.Environment.NewLine));
+            SetLabelText(LabelText?.Replace(@"\n", System.Environment.NewLine));
+            SetValueText(ValueText?.Replace(@"\n", System.Environment.NewLine));
 
             layout =  CreateMainLayout();
 

@@ -211,7 +211,7 @@ namespace StudioMobile
 
 		protected override void OnPropertyChanged(string propertyName = null)
 		{
-			// Unlike the calendar cell, this override never calls the base implementation.
+			base.OnPropertyChanged(propertyName);
 			if(IsLoading)
 				return;
 

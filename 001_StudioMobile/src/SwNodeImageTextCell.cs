@@ -78,7 +78,10 @@ namespace StudioMobile {
                 // Children is read without a null check, so a non-null Node must have a non-null
                 // Children list.
                 if (Node.Children.Count > 0) {
+                    HasChildNodes = true;
                     NodesCellImageSource = GlobalFunctions.LoadImage("PlusSign");
+                } else {
+                    NodesCellImageSource = null;
                 }
             }
             var btnIcon = new Image() { Source = (ActionButtonType == Helpers.ActionButtonTypes.Menu ? GlobalFunctions.LoadImage("ButtonMenu") : GlobalFunctions.LoadImage("ButtonSelect")) };

@@ -21,6 +21,7 @@ namespace StudioMobile
         {
             ObjectItems.Clear();
             ObjectItems.AddRange(items);
+            Items.Clear();
 
             foreach (var item in items)
                 Items.Add(item.GetPropertyString(propertyField));

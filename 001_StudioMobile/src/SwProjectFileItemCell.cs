@@ -85,10 +85,10 @@ namespace StudioMobile
             // Must come before the property assignments below. Otherwise each assignment would
             // trigger OnPropertyChanged and rebuild the layout.
             IsLoading = true;
+            CellContentType = ContentType.File;
             InitializeComponents();
             DataObject = dataObject;
             ProjectFileId = fileId;
-            CellContentType = ContentType.File;
             FileProjectName = fileName;
             FileSize = fileSize;
             FileProjectPropertiesCount = intFileProperties;
@@ -128,8 +128,6 @@ namespace StudioMobile
 
             // Load the required action button for the cell
             LoadActionButtonImage();
-            // define the tap gesture for the image
-            imgButton.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => { ActionButtonClicked?.Invoke(this, new EventArgs()); }) });
         }
         /// <summary>
         /// Replaces imgButton with a new Image on every call. The button is shown only for file
@@ -138,6 +136,8 @@ namespace StudioMobile
         private void LoadActionButtonImage(bool callRefresh = false)
         {
             imgButton = new Image() { HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.CenterAndExpand };
+            // define the tap gesture for the image
+            imgButton.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => { ActionButtonClicked?.Invoke(this, new EventArgs()); }) });
             // load the image for the button
             if (CellContentType == ContentType.File && GlobalFunctions.LoadImageFileToImage(imgButton, ActionButtonType == ActionButtonTypes.Menu ? "ButtonMenu" : "ButtonSelect"))
             {
@@ -315,6 +315,7 @@ namespace StudioMobile
             if (CellImage != string.Empty && GlobalFunctions.LoadImageFileToImage(imgIcon, CellImage))
             {
                 imgIcon.Source = GlobalFunctions.LoadImage(CellImage);
+                slContent.Children.Add(imgIcon);
             }
         }
 

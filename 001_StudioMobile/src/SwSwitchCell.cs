@@ -13,15 +13,11 @@ namespace StudioMobile {
         #region Variables
         public enum eSwitchType { TwoState, ThreeState }
         public enum eSwitchValue { True, False, Unset }
-        /// <summary>
-        /// These properties are instance fields rather than static, so each cell registers its own
-        /// BindableProperty objects.
-        /// </summary>
-        public BindableProperty SwitchTypeProperty = BindableProperty.Create(nameof(SwitchType), typeof(eSwitchType), typeof(SwSwitchCell), eSwitchType.TwoState);
-        public BindableProperty SwitchValueProperty = BindableProperty.Create(nameof(SwitchValue), typeof(eSwitchValue), typeof(SwSwitchCell), eSwitchValue.Unset);
-        public BindableProperty ImageDictionaryProperty = BindableProperty.Create(nameof(ImageDictionary), typeof(Dictionary<string, ImageFileCollection>), typeof(SwSwitchCell));
-        public BindableProperty ToggledProperty = BindableProperty.Create(nameof(Toggled), typeof(EventHandler), typeof(SwSwitchCell));
-        public BindableProperty SwitchIDProperty = BindableProperty.Create(nameof(SwitchID), typeof(string), typeof(SwSwitchCell), String.Empty);
+        public static BindableProperty SwitchTypeProperty = BindableProperty.Create(nameof(SwitchType), typeof(eSwitchType), typeof(SwSwitchCell), eSwitchType.TwoState);
+        public static BindableProperty SwitchValueProperty = BindableProperty.Create(nameof(SwitchValue), typeof(eSwitchValue), typeof(SwSwitchCell), eSwitchValue.Unset);
+        public static BindableProperty ImageDictionaryProperty = BindableProperty.Create(nameof(ImageDictionary), typeof(Dictionary<string, ImageFileCollection>), typeof(SwSwitchCell));
+        public static BindableProperty ToggledProperty = BindableProperty.Create(nameof(Toggled), typeof(EventHandler), typeof(SwSwitchCell));
+        public static BindableProperty SwitchIDProperty = BindableProperty.Create(nameof(SwitchID), typeof(string), typeof(SwSwitchCell), String.Empty);
         public string SwitchID {
             get { return (string)GetValue(SwitchIDProperty); }
             set { SetValue(SwitchIDProperty, value); }
@@ -41,8 +37,8 @@ namespace StudioMobile {
                 }
             }
             set {
-                // Unset is rejected for two-state switches and stored as False, without updating
-                // the visible control.
+                // Unset is rejected for two-state switches and stored as False, and the visible
+                // control is turned off to match.
                 if ((eSwitchType)GetValue(SwitchTypeProperty) == eSwitchType.ThreeState || ((eSwitchType)GetValue(SwitchTypeProperty) == eSwitchType.TwoState && value != eSwitchValue.Unset)) {
                     SetValue(SwitchValueProperty, value);
                     // Keeps the visible control in step; setting IsToggled raises Toggled, which
@@ -54,6 +50,7 @@ namespace StudioMobile {
                 } else 
                 {
                     SetValue(SwitchValueProperty, eSwitchValue.False);
+                    trueSwitch.IsToggled = false;
                 }
             }
         } 
@@ -154,9 +151,9 @@ namespace StudioMobile {
         protected override void OnPropertyChanged(string propertyName=null) {
             if (IsLoading) return;
             base.OnPropertyChanged(propertyName);
-            // A new image dictionary rebuilds the layout so the tri-state image can load; other
-            // changes do not rebuild.
-            if (propertyName==nameof(ImageDictionary)) UpdateLayout();
+            // A new image dictionary or switch type rebuilds the layout so the right control and
+            // tri-state image are shown; other changes do not rebuild.
+            if (propertyName==nameof(ImageDictionary) || propertyName==nameof(SwitchType)) UpdateLayout();
         }
     }
 }
