@@ -87,7 +87,7 @@ namespace StudioMobile
 
                 root.Add(section);
 
-                if (isMobileDevTest = true)
+                if (isMobileDevTest || GlobalFunctions.IsDeveloper)
                 {
                     section.Add(generateTableItem("ProjectIcon", "Tz Form Test", "Testing form JohnTestView. Make modifications to that one"));
                 }

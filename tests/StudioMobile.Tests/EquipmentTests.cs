@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using StudioMobile.ConsoleHost;
+using Xamarin.Forms;
 using Xunit;
 
 namespace StudioMobile.Tests
@@ -15,7 +17,9 @@ namespace StudioMobile.Tests
         {
             Harness.SignedIn();
             string strScreen = Harness.Run("tap Equipment");
-            Assert.Contains("[picker spnServiceAgreement] - (items: Acme Service | Beta Service)", strScreen);
+            Assert.Contains("[picker spnServiceAgreement] - (items: Acme Service | Beta Service | Gamma Service)", strScreen);
+            List<bool> changesOnMainThread = new List<bool>();
+            App.CurrentData.EquipmentData.CollectionChanged += (s, e) => changesOnMainThread.Add(MainThreadContext.IsMainThread);
 
             Harness.Run("pick spnServiceAgreement Acme Service");
             strScreen = WaitFor("[row] 2 |");
@@ -27,6 +31,8 @@ namespace StudioMobile.Tests
                 "[row] 1.2 | HVAC / AHU / Roof | Air / Handler | FLT-1  Roof",
                 "[row] 2 | Plumbing / Boiler | Heat / Boiler | BLR-1  Basement"
             }, rows);
+            Assert.NotEmpty(changesOnMainThread);
+            Assert.All(changesOnMainThread, Assert.True);
 
             strScreen = Harness.Run("tap 1.1");
             Assert.Contains("[page] EquipmentInfo: Item #1.1", strScreen);
@@ -37,12 +43,28 @@ namespace StudioMobile.Tests
         }
 
         [Fact]
+        public void TopLevelItemsAreInNumberOrderAndAnAgreementWithoutAListShowsNone()
+        {
+            Harness.SignedIn();
+            Harness.Run("tap Equipment", "pick spnServiceAgreement Beta Service");
+            string strScreen = WaitFor("[row] 10 |");
+            Assert.Equal(Enumerable.Range(1, 10).Select(i => $"[row] {i} | T{i}"), strScreen.Split('\n').Where(l => l.StartsWith("[row]")));
+
+            strScreen = Harness.Run("pick spnServiceAgreement Gamma Service");
+            Assert.DoesNotContain("[row]", strScreen);
+            Assert.DoesNotContain("[progress]", strScreen);
+        }
+
+        [Fact]
         public void EditModeWritesTheChangedValuesIntoTheItem()
         {
             Harness.SignedIn();
             Harness.Run("tap Equipment", "pick spnServiceAgreement Acme Service");
             WaitFor("[row] 1.1 |");
-            Harness.Run("tap 1.1", "tap Edit");
+            Harness.Run("tap 1.1");
+            List<bool> changesOnMainThread = new List<bool>();
+            ((Page)((NavigationPage)Application.Current.MainPage).CurrentPage).PropertyChanged += (s, e) => changesOnMainThread.Add(MainThreadContext.IsMainThread);
+            Harness.Run("tap Edit");
             string strScreen = WaitFor("(items: AHU | Fan)");
             Assert.Contains("[picker Category] HVAC (items: HVAC | Plumbing)\n[picker ] AHU (items: AHU | Fan)\n", strScreen);
             Assert.Contains("[entry Part #] P-2", strScreen);
@@ -55,6 +77,8 @@ namespace StudioMobile.Tests
             strScreen = WaitFor("[cell] Part # | P-22");
             Assert.Contains("[cell] Not Serviced | Yes", strScreen);
             Assert.Contains("[cell] Manufacturer | Baldor", strScreen);
+            Assert.NotEmpty(changesOnMainThread);
+            Assert.All(changesOnMainThread, Assert.True);
         }
 
         /// <summary>

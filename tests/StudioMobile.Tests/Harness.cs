@@ -131,6 +131,7 @@ namespace StudioMobile.Tests
         /// </summary>
         public static object StubSql(string sql, params object[] values)
         {
+            Assert.NotEqual(0, StubPort);
             using (SqliteConnection conn = new SqliteConnection("Data Source=" + StubDatabase + ";Pooling=False"))
             {
                 conn.Open();

@@ -16,7 +16,7 @@ namespace StudioMobile.Tests
             Assert.Contains("[cell] Schedule |", strScreen);
             Assert.Contains("[cell] Projects |", strScreen);
             Assert.Contains("[cell] Settings |", strScreen);
-            Assert.Contains("[cell] Tz Form Test |", strScreen);
+            Assert.DoesNotContain("Tz Form Test", strScreen);
             Assert.DoesNotContain("Equipment", strScreen);
             Assert.DoesNotContain("Debug Logs", strScreen);
             Assert.True(App.Permissions.CanViewSchedule && App.Permissions.CanViewProjects);
@@ -26,12 +26,12 @@ namespace StudioMobile.Tests
 
             Assert.Contains("[tabs] *Settings* | Licensing", Harness.Run("tap Settings"));
             Assert.Contains("[page] ProjectFileBrowser: Projects", Harness.Run("back", "tap Projects"));
-            Assert.Contains("[page] TzFormTest: Tz Form Test", Harness.Run("back", "tap Tz Form Test"));
             Assert.Contains("[page] DailyWeeklyViewPage: Weekly View", Harness.Run("back", "tap Schedule"));
 
             strScreen = Harness.Run("back", "tap imgStudio", "tap imgStudio", "tap imgStudio", "tap imgStudio");
             Assert.Contains("Developer Mode Enabled", strScreen);
             Assert.Contains("[cell] Debug Logs |", strScreen);
+            Assert.Contains("[page] TzFormTest: Tz Form Test", Harness.Run("answer OK", "tap Tz Form Test"));
         }
 
         [Fact]

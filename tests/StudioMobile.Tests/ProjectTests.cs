@@ -1,6 +1,8 @@
+using System;
 using System.IO;
 using System.Linq;
 using StudioMobile.ConsoleHost;
+using Xamarin.Forms;
 using StudioMobile.Models;
 using Xunit;
 
@@ -29,17 +31,20 @@ namespace StudioMobile.Tests
             Assert.Contains("[sheet] Select an Action [View Files] [View Properties] [Cancel]", strScreen);
             string strFiles = Harness.Run("answer View Files");
             Assert.Contains("[page] ProjectFileBrowser: Files", strFiles);
-            int intDrawing = strFiles.IndexOf("[cell] drawing.pdf | Size: 5 bytes | Properties: 1 | Modified: ");
-            Assert.InRange(intDrawing, 0, strFiles.IndexOf("[cell] missing.txt | Size: 10 bytes | Modified: "));
+            int intDrawing = strFiles.IndexOf("[label] drawing.pdf\n[label] Size: 5 bytes\n[label] Properties: 1\n[label] Modified: ");
+            Assert.InRange(intDrawing, 0, strFiles.IndexOf("[label] missing.txt\n[label] Size: 10 bytes\n[label] Modified: "));
 
-            strScreen = Harness.Run("tap drawing.pdf");
+            // Each file's menu button opens the same actions as tapping the file.
+            strScreen = Harness.Run("tap #1");
+            Assert.Contains("[sheet] Select an Action [View] [Download] [Properties] [Cancel]", strScreen);
+            strScreen = Harness.Run("answer Cancel", "tap drawing.pdf");
             Assert.Contains("[sheet] Select an Action [View] [Download] [Properties] [Cancel]", strScreen);
             strScreen = Harness.Run("answer Download");
             Assert.Contains("[alert] File Download: The file drawing.pdf was downloaded. [OK]", strScreen);
             Assert.Equal(new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D }, File.ReadAllBytes(Path.Combine(ConsolePlatform.DataFolder, "Files", "drawing.pdf")));
 
             // The list shows each file's date as the server gives it.
-            Assert.Contains("[cell] drawing.pdf | Size: 5 bytes | Properties: 1 | Modified: 1/5/2026 10:00 AM", strFiles);
+            Assert.Contains("[label] drawing.pdf\n[label] Size: 5 bytes\n[label] Properties: 1\n[label] Modified: 1/5/2026 10:00 AM", strFiles);
         }
 
         [Fact]
@@ -58,6 +63,16 @@ namespace StudioMobile.Tests
             Assert.Contains("[label] Root\n[label] /\n[label] Alpha Tower\n[label] Building A\n", strScreen);
             strScreen = Harness.Run("tap Root");
             Assert.Contains("[label] Root\n[label] Alpha Tower\n[image #1]\n[label] Network\n", strScreen);
+
+            // Quick taps on a node: each reload waits for the one before, so one set of crumbs and
+            // rows is shown.
+            SwNodeImageTextCell alpha = ((TableView)((Page)((NavigationPage)Application.Current.MainPage).CurrentPage).FindByName("tblNodeContents")).Root[0].OfType<SwNodeImageTextCell>().First();
+            for (int intTap = 0; intTap < 5; intTap++)
+            {
+                alpha.ItemTapped(alpha, EventArgs.Empty);
+            }
+            ConsolePlatform.Pump();
+            Assert.Equal("[page] NodeBrowser\n[label] Root\n[label] /\n[label] Alpha Tower\n[label] Building A\n[image #1]\n", ConsolePlatform.Screen());
 
             strScreen = Harness.Run("tap Alpha Tower", "tap #1", "answer View Files", "tap missing.txt", "answer Download");
             Assert.Contains("[alert] File Download: The file missing.txt could not be downloaded. [OK]", strScreen);

@@ -35,6 +35,7 @@ namespace StudioMobile.Tests
             strScreen = Harness.Run(Push(ePushMessageType.DeviceLogout, "tech@example.com", EvdaViaCryptoFunctions.SHA512String("another device"), ""));
             Assert.Contains("[page] LoginPage", strScreen);
             Assert.Contains("[alert] Logged Out: ", strScreen);
+            Assert.Contains("[tabs] *Settings* | Licensing", Harness.Run("answer OK", "tap Settings"));
         }
 
         [Fact]

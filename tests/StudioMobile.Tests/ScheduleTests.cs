@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using StudioMobile.ConsoleHost;
 using StudioMobile.Helpers;
 using StudioMobile.Models;
@@ -58,6 +59,20 @@ namespace StudioMobile.Tests
             Assert.Contains("[dialer] 8005551234", Harness.Run("answer Yes"));
             Assert.Contains("[open uri] mailto:dana@example.com", Harness.Run("tap dana@example.com"));
             Assert.Contains("[open uri] geo:0,0?q=1+Main+St", Harness.Run("tap 1 Main St Springfield, IL 62701"));
+        }
+
+        [Fact]
+        public void ACopiedEventKeepsItsCalendarState()
+        {
+            ConsolePlatform.Init();
+            ItemViewModel item = new ItemViewModel { ShowOnCalendar = true, ShowItemUser = true };
+            item.TextLines.Add(new CalendarTextLine("WO-1", new LineProperties()));
+
+            ItemViewModel copy = new ItemViewModel(item);
+
+            Assert.True(copy.ShowOnCalendar);
+            Assert.True(copy.ShowItemUser);
+            Assert.Equal("WO-1", copy.TextLines.Single().Text);
         }
 
         [Fact]

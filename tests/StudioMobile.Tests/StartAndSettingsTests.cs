@@ -63,6 +63,20 @@ namespace StudioMobile.Tests
         }
 
         [Fact]
+        public void APortThatIsNotANumberIsKeptAsTypedAndUsedAsNone()
+        {
+            Harness.Start(Harness.WebService);
+            Harness.Run("tap Settings", "type Port: 5443.", "tab Licensing");
+            Assert.Equal("5443.", AppSettings.ReturnSettingValue("WebSvcPort"));
+            Assert.Equal(0, GlobalFunctions.DataServiceInfo.WebServicePort);
+
+            string strScreen = Harness.Run("tab Settings", "type Port: -", "back");
+            Assert.Contains("[page] LoginPage", strScreen);
+            Assert.Equal("-", AppSettings.ReturnSettingValue("WebSvcPort"));
+            Assert.Equal(0, GlobalFunctions.DataServiceInfo.WebServicePort);
+        }
+
+        [Fact]
         public void RegisteringShowsTheServersRefusalAndStoresNothing()
         {
             Harness.Start();

@@ -22,7 +22,7 @@ INSERT OR REPLACE INTO CalendarEvents (EventID, EventDateTime, EventTitle, Event
         'WO-3', '', 'Alpha Tower', 'J-1', 'TC3', 'Acme', '', '', '', '', '', '', '', '', 0, 0, 1);
 
 INSERT OR REPLACE INTO ServiceAgreements (ServiceAgreementId, ServiceAgreementName, EqListID, ServiceAgreementAcctNumber) VALUES
-    (1, 'Acme Service', 100, 'A-1'), (2, 'Beta Service', 200, 'B-1');
+    (1, 'Acme Service', 100, 'A-1'), (2, 'Beta Service', 200, 'B-1'), (3, 'Gamma Service', NULL, NULL);
 INSERT OR REPLACE INTO CustomerSites (CustomerSiteID, SiteName) VALUES (1, 'Main Plant');
 INSERT OR REPLACE INTO EqListItems (EqListItemID, EqListID, ParentItemID, DisplayOrder, IsGroup, Quantity, EqFxCatalog, EqFxType,
     EqCategoryA, EqCategoryB, EqCategoryC, PartNumber, MfgName, Tag, Location, SerialNumber, IsNotServiced, OverrideCustomerSiteID) VALUES
@@ -31,6 +31,10 @@ INSERT OR REPLACE INTO EqListItems (EqListItemID, EqListID, ParentItemID, Displa
     (1003, 100, 1001, 2, 0, 1, '', '', '', '', '', 'P-3', 'Camfil', 'FLT-1', 'Roof', 'S-3', 1, NULL),
     (1004, 100, 0, 2, 0, 1, 'Heat', 'Boiler', 'Plumbing', 'Boiler', '', 'P-4', 'Weil', 'BLR-1', 'Basement', 'S-4', 1, NULL),
     (1005, 100, 0, 3, 1, 2, '', '', 'Spares', '', '', '', '', 'GRP-1', '', '', 0, NULL);
+-- Beta Service: ten top-level items, tagged T1 to T10.
+WITH RECURSIVE N(I) AS (SELECT 1 UNION ALL SELECT I + 1 FROM N WHERE I < 10)
+INSERT OR REPLACE INTO EqListItems (EqListItemID, EqListID, ParentItemID, DisplayOrder, IsGroup, Quantity, Tag)
+    SELECT 2000 + I, 200, 0, I, 0, 1, 'T' || I FROM N;
 INSERT OR REPLACE INTO Pz_Eq (EqCategoryA, EqCategoryB) VALUES ('HVAC', 'AHU'), ('HVAC', 'Fan'), ('Plumbing', 'Boiler'), ('Plumbing', 'Pump');
 
 INSERT OR REPLACE INTO Projects (Id, Name, Type, Status, JobQuote, ViewProjectTree, ViewNetworkTree) VALUES

@@ -12,7 +12,7 @@ namespace StudioMobile.Tests
         public void TzFormBuildsOneRowPerControlOrShowsTheServersError()
         {
             Harness.SignedIn();
-            string strScreen = Harness.Run("tap Tz Form Test");
+            string strScreen = Harness.Run("tap imgStudio", "tap imgStudio", "tap imgStudio", "tap imgStudio", "answer OK", "tap Tz Form Test");
             Assert.Contains("[page] TzFormTest: Tz Form Test\n[entry Name] Pat\n[label] Kind\n[picker Kind] - (items: A | B | C)\n[switch] Done: on\n[button] Save\n[cell] Note\n", strScreen);
 
             object layout = Harness.StubSql("SELECT LayoutJson FROM TzForms WHERE FormName = 'SampleTestView'");

@@ -74,6 +74,10 @@ namespace StudioMobile.Helpers
 
 
             }
+            else if (postProcessing != null)
+            {   //No data, but what pre-processing set up still needs finishing...
+                await Task.Run (() => postProcessing ());
+            }
 
             return ocReturnData;
         }
@@ -118,6 +122,10 @@ namespace StudioMobile.Helpers
                 }
 
 
+            }
+            else if (postProcessing != null)
+            {   //No data, but what pre-processing set up still needs finishing...
+                postProcessing ();
             }
             return ocReturnData;
         }

@@ -130,7 +130,7 @@ namespace StudioMobile.Helpers
 
                 if (getMS)
                 {
-                    return retTS.Milliseconds < 0 ? 0.0 : retTS.Milliseconds;
+                    return retTS.TotalMilliseconds < 0 ? 0.0 : retTS.TotalMilliseconds;
                 }
 
                 return retTS.TotalSeconds < 0.0 ? 0.0 : retTS.TotalSeconds;

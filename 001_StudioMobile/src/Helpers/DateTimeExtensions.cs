@@ -5,10 +5,10 @@ namespace StudioMobile.Helpers
     public static class DateTimeExtensions
     {   
         /// <summary>
-        /// Fields are not zero-padded, so 9:05 in the morning shows as "9:5 AM". The AM/PM text
+        /// Minutes are zero-padded, so 9:05 in the morning shows as "9:05 AM". The AM/PM text
         /// comes from the current culture.
         /// </summary>
-        public const string DISPLAY_FORMAT = "M/d/yyyy h:m tt";
+        public const string DISPLAY_FORMAT = "M/d/yyyy h:mm tt";
 
         public static DateTime FirstDayOfWeek(this DateTime value)
         {

@@ -11,7 +11,7 @@ namespace StudioMobile.Helpers
         {
             Object val = string.Empty;
             if (Item.ContainsKey (strKey) && Item.TryGetValue (strKey, out val))
-                return val.ToString ();
+                return val?.ToString () ?? "";
             return "";
         }
     }

@@ -281,9 +281,9 @@ namespace StudioMobile.Helpers
             {
                 if (Device.RuntimePlatform == Device.iOS)
                 {
-                    // The iOS version is matched by substring on SystemVersion, so the branch
-                    // depends on the exact text that string holds.
-                    if (App.CurrentUserInfo.SystemVersion.Contains("9.") || App.CurrentUserInfo.SystemVersion.Contains("10."))
+                    // The iOS version is the number before the first dot of SystemVersion; 9 and
+                    // later use the San Francisco font.
+                    if (int.TryParse(App.CurrentUserInfo.SystemVersion.Split('.')[0], out int intMajorVersion) && intMajorVersion >= 9)
                     {
                         _systemFont = Font.OfSize("San Fransisco", Device.GetNamedSize(NamedSize.Medium, typeof(Label)));
                         _fontInitialized = true;
@@ -806,7 +806,8 @@ namespace StudioMobile.Helpers
             catch (Exception ex2)
             {
                 ErrorItem.InsertOrUpdate(newError);
-                ErrorLogs.Add(newError);
+                if (!ErrorLogs.Contains(newError))
+                    ErrorLogs.Add(newError);
             }
 
         }
@@ -839,7 +840,8 @@ namespace StudioMobile.Helpers
             catch (Exception ex2)
             {
                 ErrorItem.InsertOrUpdate(newError);
-                ErrorLogs.Add(newError);
+                if (!ErrorLogs.Contains(newError))
+                    ErrorLogs.Add(newError);
             }
 
         }
@@ -1029,11 +1031,11 @@ namespace StudioMobile.Helpers
         public static FileImageSource LoadFileImage(string strImageName)
         {
             // A null result, for an unknown image or a failed load, is passed on as null without a
-            // cast.
+            // cast; so is a source that is not a file image, such as a registered resource icon.
             ImageSource imgSource = LoadImage(strImageName);
             if (imgSource != null)
             {
-                return (FileImageSource)imgSource;
+                return imgSource as FileImageSource;
             }
             return null;
         }
@@ -1122,10 +1124,10 @@ namespace StudioMobile.Helpers
                                     case "*":
                                         break;
                                     case "B":
-                                        ctl.LineProperties.FontAttributes = FontAttributes.Bold;
+                                        ctl.LineProperties.FontAttributes |= FontAttributes.Bold;
                                         break;
                                     case "I":
-                                        ctl.LineProperties.FontAttributes = FontAttributes.Italic;
+                                        ctl.LineProperties.FontAttributes |= FontAttributes.Italic;
                                         break;
                                 }
                             }

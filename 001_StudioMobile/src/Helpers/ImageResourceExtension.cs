@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
@@ -15,7 +16,7 @@ namespace StudioMobile.Helpers
             if (Source == null)
                 return null;
 
-            return ImageSource.FromFile ("StudioMobile.Images." + Source);
+            return ImageSource.FromResource ("StudioMobile.Images." + Source, typeof (ImageResourceExtension).GetTypeInfo ().Assembly);
         }
     }
 }

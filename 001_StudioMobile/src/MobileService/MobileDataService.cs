@@ -236,8 +236,8 @@ namespace StudioMobile.MobileService
             dynamicClass.CreateProperty<DateTime> ("DateRangeEnd");
             dynamicClass.CreateProperty<string> ("EmployeeIdList");
             var viewParams = new SwQtDynamicDataVariable (dynamicClass);
-            viewParams["DateRangeStart"] = DateTime.MinValue;
-            viewParams["DateRangeEnd"] = DateTime.MaxValue;
+            viewParams["DateRangeStart"] = startDate;
+            viewParams["DateRangeEnd"] = endDate == default(DateTime) ? DateTime.MaxValue : endDate;
             viewParams["EmployeeIdList"] = employeeList;
             return await ExecuteTzView ("CalendarEventsEx", viewParams);
         }

@@ -61,6 +61,9 @@ namespace StudioMobile.ViewModels
 			this.LastModified = item.LastModified;
 			this.EventStatus = item.EventStatus;
 			this.BackgroundColor = item.BackgroundColor;
+			this.ShowOnCalendar = item.ShowOnCalendar;
+			this.ShowItemUser = item.ShowItemUser;
+			this.TextLines = new List<CalendarTextLine> (item.TextLines);
 			this.FullAddress = GlobalFunctions.BuildFormattedAddress (this.Address1, this.Address2, this.City, this.State, this.Zip);
 		}
 

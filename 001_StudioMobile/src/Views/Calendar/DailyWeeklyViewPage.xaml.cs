@@ -281,9 +281,9 @@ namespace StudioMobile.Views.Calendar
 				// Back up to Sunday, since DayOfWeek is 0 for Sunday: Wednesday the 10th minus 3
 				// days gives Sunday the 7th.
 				startDate = this.currentDate.AddDays (-(int)this.currentDate.DayOfWeek);
-				// The check below is inclusive, so an event at exactly midnight of the next Sunday
-				// also falls in this week.
-				endDate = startDate.AddDays (7);
+				// Last tick of Saturday, since the check below is inclusive and an event at exactly
+				// midnight of the next Sunday belongs to the next week.
+				endDate = startDate.AddDays (7).AddTicks (-1);
 			} else {
 				startDate = this.currentDate;
 				// Last tick of the day, so the inclusive check keeps only this date.

@@ -59,12 +59,13 @@ namespace StudioMobile.Views.Equipment
 			this.IsLoading = false;
 		}
 
-		private async void ChangePageMode(object sender, EventArgs e)
+		private void ChangePageMode(object sender, EventArgs e)
 		{
 			// Every switch between modes rebuilds the whole table from selectedItem, so edit cells
-			// always start from the stored properties.
+			// always start from the stored properties. It runs on the main thread, which the
+			// button's click comes on, since it sets the title and shows the progress bar.
 			pageEditEnabled = !pageEditEnabled;
-			await Task.Run(() => LoadEquipmentData());
+			LoadEquipmentData();
 		}
 		#endregion
 

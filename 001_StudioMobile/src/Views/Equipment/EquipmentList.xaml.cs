@@ -103,14 +103,12 @@ namespace StudioMobile.Views.Equipment
 		}
 
 		// Clear out Service Agreement data
-		private async void ClearSAData()
+		private void ClearSAData()
 		{
-			await Task.Run(() => {
-				// Clear out everything here.
-				App.CurrentData.ServiceAgreementData.Clear ();
-				// Bring up progress bar again
-				ShowProgressBar (AppResources.titlePleaseWait, AppResources.lblLoadingServiceAgreements);
-			});
+			// Clear out everything here, before the loader adds the new rows.
+			App.CurrentData.ServiceAgreementData.Clear ();
+			// Bring up progress bar again
+			ShowProgressBar (AppResources.titlePleaseWait, AppResources.lblLoadingServiceAgreements);
 		}
 
 		/// <summary>
@@ -216,7 +214,7 @@ namespace StudioMobile.Views.Equipment
 		}
 
 		// Load Selected Equipment data
-		private async void LoadSelectedEquipment()
+		private async Task LoadSelectedEquipment()
 		{
 			GlobalFunctions.CurrentDebugLogs.AddRecord(new LogRecord($"{PageName}: Load Equipment for Service Agreement"));
 			// REINIT CURRENT ITEM NUM
@@ -230,8 +228,8 @@ namespace StudioMobile.Views.Equipment
 				+ $"LEFT JOIN [CustomerSites] B ON A.OverrideCustomerSiteID=B.CustomerSiteID "
 				+ $"WHERE A.[EqListID] = {eqListId} ORDER BY A.ParentItemID ASC, A.DisplayOrder ASC",
 				new DataFunctions.PreProcessing(() => { ClearEquipmentData(false); }), new DataFunctions.AlternateProcessing(AlternateAddItem), null, new DataFunctions.PostProcessing(EquipmentFinalization));
-			// Sort the data properly
-			App.CurrentData.EquipmentData.Sort (eq => eq.ItemNum, true);
+			// Sort the data properly: by each part of the number as a number, so 2 comes before 10
+			App.CurrentData.EquipmentData.Sort (eq => string.Concat (eq.ItemNum.Split ('.').Select (s => s.PadLeft (10, '0'))), true);
 		}
 
 		// ChangeSelectedAgreement
@@ -249,10 +247,9 @@ namespace StudioMobile.Views.Equipment
 					break;
 				}
 			}
-			// Retrieve the EquipmentList for the selected Service Agreement
-			await Task.Run (() => {
-				LoadSelectedEquipment ();
-			});
+			// Retrieve the EquipmentList for the selected Service Agreement, on the main thread
+			// since it fills the list the page shows
+			await LoadSelectedEquipment ();
 		}
 	}
 }

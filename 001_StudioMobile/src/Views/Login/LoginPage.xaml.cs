@@ -50,15 +50,12 @@ namespace StudioMobile.Views.Login
             }
             ContinueLoading();
         }
-        public LoginPage(bool wasLoggedOut)
+        public LoginPage(bool wasLoggedOut) : this()
         {
             PageName = "Login Page";
             GlobalFunctions.CurrentDebugLogs.AddRecord(string.Format("{0}: Initialization (Logged Out)", PageName));
-            InitializeComponent();
 
             GlobalFunctions.CurrentDebugLogs.AddRecord("Login Page Loaded. User was logged in from other device");
-
-            ContinueLoading();
 
             DisplayAlert(AppResources.titleLoggedOut, AppResources.msgAccountLoggedOut, AppResources.btnOK);
         }

@@ -113,7 +113,7 @@ namespace StudioMobile.Views.Miscellaneous
 							JToken currCheckBox = rowData.GetChild ("CheckBox");
 							// The check box's own text is used, falling back to the row label's
 							// text when it is empty.
-							SwSwitchCell currSwC = new SwSwitchCell (currCheckBox.Value<string>("@Text") != "" ? currCheckBox.Value<string>("@Text") : currLabel != null ? currLabel.Value<string>("@Text") : null, SwLabel.eTextSize.Standard);
+							SwSwitchCell currSwC = new SwSwitchCell (!string.IsNullOrEmpty (currCheckBox.Value<string>("@Text")) ? currCheckBox.Value<string>("@Text") : currLabel != null ? currLabel.Value<string>("@Text") : null, SwLabel.eTextSize.Standard);
 							currSwC.SwitchID = currCheckBox != null ? currCheckBox.Value<string>("@ID") : null;
 							// Every switch starts in the on position, whatever the form data says.
 							currSwC.SwitchValue = SwSwitchCell.eSwitchValue.True;

@@ -16,6 +16,7 @@ namespace StudioMobile.Views.ProjectBrowser
         MobileDataService wsService;
 
         SwQtProjectGraphNodeContract nodeItems = new SwQtProjectGraphNodeContract();
+        readonly object reloadLock = new object();
 
         public NodeBrowser()
         {
@@ -213,111 +214,117 @@ namespace StudioMobile.Views.ProjectBrowser
         {
             await System.Threading.Tasks.Task.Run(() =>
             {
-                // The clear is only queued on the main thread while the list and cells below are
-                // built on the worker thread, so the old crumbs are removed before the new ones,
-                // which are queued later, are added.
-                Device.BeginInvokeOnMainThread(() =>
+                // One reload at a time: each one queues its clear, crumbs and table in turn, so
+                // quick taps cannot mix their crumbs or cells.
+                lock (reloadLock)
                 {
-                    slNavigationPane.Children.Clear();
-                    this.tblNodeContents.Root = new TableRoot();
-                });
-                TableSection tblData = new TableSection();
-                TapGestureRecognizer TGR = new TapGestureRecognizer();
-                TGR.Tapped += NodeClick;
-
-                // Build the breadcrumb trail
-                List<View> breadcrumbs = new List<View>();
-                SwQtProjectGraphNodeContract node;
-                // A node whose Name is null, such as the synthetic holder built in LoadData,
-                // yields no crumb of its own, so at the top level only the Root crumb shows. The
-                // loop walks Parent links from the current node upward, so the list is built leaf
-                // first.
-                for (node = currentNode.Name == null ? null : currentNode; node != null; node = node.Parent)
-                {
-                    // Build the breadcrumb
-                    SwNodeLabel nodeCrumb = new SwNodeLabel(node);
-                    // Add the click handler to show the child tables with these contents
-                    nodeCrumb.GestureRecognizers.Add(TGR);
-                    // Place the breadcrumb
-                    breadcrumbs.Add(nodeCrumb);
-                }
-                // The "Root" NodePath is what NodeClick checks to jump back to the holder node, so
-                // the two strings must stay in step.
-                SwNodeLabel rootNode = new SwNodeLabel("Root", false) { NodePath = "Root" };
-                // With stylized nodes the tap recognizer goes on the wrapping Frame instead, and
-                // FindNodeLabel digs the label out of the Frame's StackLayout.
-                if (!App.CurrentUserInfo.StylizedNodes)
-                {
-                    rootNode.GestureRecognizers.Add(TGR);
-                }
-                breadcrumbs.Add(rootNode);
-                // The crumbs were collected leaf first with Root last; reversing puts Root on the
-                // left and the current node on the right.
-                breadcrumbs.Reverse();
-                double lastY = 0;
-                SwNodeLabel lastNodeLabel = new SwNodeLabel();
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    foreach (View crumb in breadcrumbs)
+                    // The clear is only queued on the main thread while the list and cells below are
+                    // built on the worker thread, so the old crumbs are removed before the new ones,
+                    // which are queued later, are added.
+                    Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (App.CurrentUserInfo.StylizedNodes)
+                        slNavigationPane.Children.Clear();
+                        this.tblNodeContents.Root = new TableRoot();
+                    });
+                    TableSection tblData = new TableSection();
+                    TapGestureRecognizer TGR = new TapGestureRecognizer();
+                    TGR.Tapped += NodeClick;
+
+                    // Build the breadcrumb trail
+                    List<View> breadcrumbs = new List<View>();
+                    SwQtProjectGraphNodeContract node;
+                    // A node whose Name is null, such as the synthetic holder built in LoadData,
+                    // yields no crumb of its own, so at the top level only the Root crumb shows. The
+                    // loop walks Parent links from the current node upward, so the list is built leaf
+                    // first.
+                    for (node = currentNode.Name == null ? null : currentNode; node != null; node = node.Parent)
+                    {
+                        // Build the breadcrumb
+                        SwNodeLabel nodeCrumb = new SwNodeLabel(node);
+                        // Add the click handler to show the child tables with these contents
+                        nodeCrumb.GestureRecognizers.Add(TGR);
+                        // Place the breadcrumb
+                        breadcrumbs.Add(nodeCrumb);
+                    }
+                    // The "Root" NodePath is what NodeClick checks to jump back to the holder node, so
+                    // the two strings must stay in step.
+                    SwNodeLabel rootNode = new SwNodeLabel("Root", false) { NodePath = "Root" };
+                    // With stylized nodes the tap recognizer goes on the wrapping Frame instead, and
+                    // FindNodeLabel digs the label out of the Frame's StackLayout.
+                    if (!App.CurrentUserInfo.StylizedNodes)
+                    {
+                        rootNode.GestureRecognizers.Add(TGR);
+                    }
+                    breadcrumbs.Add(rootNode);
+                    // The crumbs were collected leaf first with Root last; reversing puts Root on the
+                    // left and the current node on the right.
+                    breadcrumbs.Reverse();
+                    double lastY = 0;
+                    SwNodeLabel lastNodeLabel = new SwNodeLabel();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        foreach (View crumb in breadcrumbs)
                         {
-                            Frame frame = new Frame { Content = new StackLayout { Children = { crumb } }, Padding = new Thickness(3, 4) };
-                            frame.GestureRecognizers.Add(TGR);
-                            slNavigationPane.Children.Add(frame);
+                            if (App.CurrentUserInfo.StylizedNodes)
+                            {
+                                Frame frame = new Frame { Content = new StackLayout { Children = { crumb } }, Padding = new Thickness(3, 4) };
+                                frame.GestureRecognizers.Add(TGR);
+                                slNavigationPane.Children.Add(frame);
+                            }
+                            else
+                            {
+                                slNavigationPane.Children.Add(crumb);
+                            }
+                            // Every crumb except the last is followed by a "/" separator; the last one
+                            // is remembered as the scroll target.
+                            if (breadcrumbs.IndexOf(crumb) < breadcrumbs.Count - 1)
+                            {
+                                slNavigationPane.Children.Add(new SwNodeLabel("/", true) { VerticalOptions = LayoutOptions.CenterAndExpand });
+                            }
+                            else
+                            {
+                                // Bounds are read right after the crumb is added, before a layout
+                                // pass may have given it a position, so the scroll below targets
+                                // the crumb itself rather than this value.
+                                lastY = crumb.Bounds.Right;
+                                lastNodeLabel = (SwNodeLabel)crumb;
+                            }
                         }
-                        else
+                        if (Device.RuntimePlatform == Device.Android)
                         {
-                            slNavigationPane.Children.Add(crumb);
+                            scrBreadcrumb.ScrollToAsync(lastNodeLabel, ScrollToPosition.End, true);
                         }
-                        // Every crumb except the last is followed by a "/" separator; the last one
-                        // is remembered as the scroll target.
-                        if (breadcrumbs.IndexOf(crumb) < breadcrumbs.Count - 1)
+                    });
+
+                    // See if children have grandchildren
+                    bool childrenHaveChildren = false;
+                    // One pass decides for all children whether any has children of its own, and that
+                    // single flag goes to every cell.
+                    foreach (SwQtProjectGraphNodeContract child in currentNode.Children)
+                    {
+                        if (child.Children.Count > 0)
                         {
-                            slNavigationPane.Children.Add(new SwNodeLabel("/", true) { VerticalOptions = LayoutOptions.CenterAndExpand });
-                        }
-                        else
-                        {
-                            // This reads Bounds right after the crumb is added, before a layout
-                            // pass may have given it a position.
-                            lastY = crumb.Bounds.Right;
-                            lastNodeLabel = (SwNodeLabel)crumb;
+                            childrenHaveChildren = true;
+                            break;
                         }
                     }
-                    if (Device.RuntimePlatform == Device.Android)
+                    // Add the data
+                    foreach (SwQtProjectGraphNodeContract child in currentNode.Children)
                     {
-                        scrBreadcrumb.ScrollToAsync(lastY, 0, true);
-                    }
-                });
+                        SwNodeImageTextCell cell = new SwNodeImageTextCell(child, GlobalFunctions.LoadImage(child.ImageFileName), childrenHaveChildren)
+                        {
+                            ItemTapped = NodeCellClick,
+                            ActionButtonType = ActionButtonTypes.Menu,
+                            ActionButtonClicked = ItemMenuClicked
+                        };
 
-                // See if children have grandchildren
-                bool childrenHaveChildren = false;
-                // One pass decides for all children whether any has children of its own, and that
-                // single flag goes to every cell.
-                foreach (SwQtProjectGraphNodeContract child in currentNode.Children)
-                {
-                    if (child.Children.Count > 0)
-                    {
-                        childrenHaveChildren = true;
-                        break;
+                        tblData.Add(cell);
                     }
-                }
-                // Add the data
-                foreach (SwQtProjectGraphNodeContract child in currentNode.Children)
-                {
-                    SwNodeImageTextCell cell = new SwNodeImageTextCell(child, GlobalFunctions.LoadImage(child.ImageFileName), childrenHaveChildren)
+                    Device.BeginInvokeOnMainThread(() =>
                     {
-                        ItemTapped = NodeCellClick,
-                        ActionButtonType = ActionButtonTypes.Menu,
-                        ActionButtonClicked = ItemMenuClicked
-                    };
-
-                    tblData.Add(cell);
+                        this.tblNodeContents.Root.Add(tblData);
+                    });
                 }
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    this.tblNodeContents.Root.Add(tblData);
-                });
             });
         }
 

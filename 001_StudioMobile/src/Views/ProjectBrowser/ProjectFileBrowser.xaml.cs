@@ -107,8 +107,8 @@ namespace StudioMobile.Views.ProjectBrowser
             GetDataFromServer();
         }
         /// <summary>
-        /// Async void so the constructor can start it; exceptions inside the try are swallowed and
-        /// the page still shows whatever was collected.
+        /// Async void so the constructor can start it; exceptions inside the try are logged and
+        /// shown, and the page still shows whatever was collected.
         /// </summary>
         private async void GetDataFromServer()
         {
@@ -157,14 +157,16 @@ namespace StudioMobile.Views.ProjectBrowser
                                 {
                                     FileProjectModified = item.FileLastModified,
                                     ItemTapped = ItemSelected,
+                                    ActionButtonClicked = ItemSelected,
                                 });
                             }
                             perfData.SetStoreDataEnd();
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    GlobalFunctions.LogError(this, "ProjectFileBrowser.GetFileList", ex);
                 }
                 finally
                 {
@@ -237,8 +239,9 @@ namespace StudioMobile.Views.ProjectBrowser
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    GlobalFunctions.LogError(this, "ProjectFileBrowser.GetProjectList", ex);
                 }
                 finally
                 {
@@ -310,10 +313,9 @@ namespace StudioMobile.Views.ProjectBrowser
                                 IFileSystem fileSys = DependencyService.Get<IFileSystem>();
                                 fileSys.SaveFile(resultFile.FileName, resultFile.Data);
                                 HideProgressBar();
-                                // Compared against the literal "View" rather than the resource
-                                // string, so with a translated menuView the View choice takes the
-                                // download-alert branch.
-                                if (result.ToString() == "View")
+                                // Compared against the resource string the menu was built from, so
+                                // View opens the file in any language.
+                                if (result.ToString() == Resx.AppResources.menuView)
                                     fileSys.OpenFile(resultFile.FileName, resultFile.MimeType);
                                 else
                                     await DisplayAlert(Resx.AppResources.titleFileDownloaded, Resx.AppResources.msgFileDownloadSuccess.Replace("$file", resultFile.FileName), Resx.AppResources.btnOK);
@@ -338,6 +340,7 @@ namespace StudioMobile.Views.ProjectBrowser
             }
             catch (Exception ex)
             {
+                HideProgressBar();
                 GlobalFunctions.LogError("ProjectFileBrowser.ItemSelected", ex, "");
             }
         }

@@ -30,9 +30,8 @@ namespace StudioMobile.Views.Settings
         }
 
         /// <summary>
-        /// The chained constructor runs InitializePage before _fromLogin is set. InitializePage is
-        /// async void and does its work on a background task, so that work may finish before or
-        /// after this constructor returns.
+        /// The chained constructor runs InitializePage before _fromLogin is set. InitializePage
+        /// posts its work to the main thread, so that work runs after this constructor returns.
         /// </summary>
         public SettingsTablePage(bool FromLogin) : this()
         {
@@ -46,11 +45,11 @@ namespace StudioMobile.Views.Settings
         }
         #endregion
 
-        private async void InitializePage()
+        private void InitializePage()
         {
-            // Data gathering and cell building run off the UI thread. Only assigning the table
-            // root is marshalled back to the main thread below.
-            await Task.Run(() => {
+            // Data gathering, cell building and the labels and tab grid it sets run on the main
+            // thread, posted so the page is constructed first.
+            Device.BeginInvokeOnMainThread(() => {
                 GlobalFunctions.CurrentDebugLogs.AddRecord(string.Format("{0}: Page Initialization", PageName));
 
                 // These fields are the working copy. Text edits change only them until the page
@@ -154,10 +153,10 @@ namespace StudioMobile.Views.Settings
             GlobalFunctions.DataServiceInfo.WebServiceAddress = _currentWebServiceValue;
             AppSettings.InsertOrUpdateRecord("WebSvcAddress", _currentWebServiceValue);
 
-            // An empty port entry becomes 0 in memory, while the empty string itself is what gets
-            // persisted. For example, clearing the field stores "" under WebSvcPort and sets
+            // An empty or non-numeric port entry becomes 0 in memory, while the text itself is what
+            // gets persisted. For example, clearing the field stores "" under WebSvcPort and sets
             // WebSvcPort in memory to 0.
-            GlobalFunctions.DataServiceInfo.WebServicePort = _currentWebServicePort != string.Empty ? int.Parse(_currentWebServicePort) : 0;
+            GlobalFunctions.DataServiceInfo.WebServicePort = int.TryParse(_currentWebServicePort, out int intPort) ? intPort : 0;
             AppSettings.InsertOrUpdateRecord("WebSvcPort", _currentWebServicePort);
 
             App.CurrentUserInfo.CustomerAccountNumber = _currentCustomerAccountNumber;
@@ -238,7 +237,7 @@ namespace StudioMobile.Views.Settings
             {
                 GlobalFunctions.DataServiceInfo.WebServiceAddress = this._currentWebServiceValue;
                 AppSettings.InsertOrUpdateRecord("WebSvcAddress", this._currentWebServiceValue);
-                GlobalFunctions.DataServiceInfo.WebServicePort = !string.IsNullOrEmpty(this._currentWebServicePort) ? int.Parse(this._currentWebServicePort) : 0;
+                GlobalFunctions.DataServiceInfo.WebServicePort = int.TryParse(this._currentWebServicePort, out int intPort) ? intPort : 0;
                 AppSettings.InsertOrUpdateRecord("WebSvcPort", this._currentWebServicePort);
             }
 

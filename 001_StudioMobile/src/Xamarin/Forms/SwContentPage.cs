@@ -38,9 +38,9 @@ namespace Xamarin.Forms
         bool _showProgress = false;
         public bool ShowProgress {
             get { return _showProgress; }
-            // ShowContent always holds the inverse of the last ShowProgress value, but only the
-            // ShowProgress change is announced.
-            set { _showProgress = value; _showContent = !value; OnPropertyChanged("ShowProgress"); }
+            // ShowContent always holds the inverse of the last ShowProgress value, and both
+            // changes are announced.
+            set { _showProgress = value; _showContent = !value; OnPropertyChanged("ShowProgress"); OnPropertyChanged("ShowContent"); }
         }
 
         bool _showContent = true;
