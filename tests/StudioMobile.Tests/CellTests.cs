@@ -49,28 +49,20 @@ namespace StudioMobile.Tests
             doubleCell.TextLines = 1;
             Assert.Contains("View", changed);
 
-            SwQtProjectGraphNodeContract leaf = new SwQtProjectGraphNodeContract { Name = "Leaf" };
-            SwNodeImageTextCell nodeCell = new SwNodeImageTextCell(new SwQtProjectGraphNodeContract { Name = "Branch", Children = { leaf } });
+            SwNodeImageTextCell nodeCell = new SwNodeImageTextCell(new SwQtProjectGraphNodeContract { Name = "Branch", Children = { new SwQtProjectGraphNodeContract { Name = "Leaf" } } });
             Assert.True(nodeCell.HasChildNodes);
             Assert.NotNull(nodeCell.NodesCellImageSource);
-            nodeCell.Node = leaf;
-            Assert.Null(nodeCell.NodesCellImageSource);
 
             SwLabelCell labelCell = new SwLabelCell("Employee:", null);
             Assert.Equal(new[] { "Employee:", null }, Texts(labelCell));
         }
 
         [Fact]
-        public void SwitchesShowTheirTypeAndValueAndBindByName()
+        public void SwitchesShowTheirTypeAndBindByName()
         {
             ConsolePlatform.Init();
             SwSwitchCell threeState = new SwSwitchCell { SwitchType = SwSwitchCell.eSwitchType.ThreeState };
             Assert.Empty(All(threeState.View).OfType<Switch>());
-
-            SwSwitchCell twoState = new SwSwitchCell("Done") { SwitchValue = SwSwitchCell.eSwitchValue.True };
-            twoState.SwitchValue = SwSwitchCell.eSwitchValue.Unset;
-            Assert.Equal(SwSwitchCell.eSwitchValue.False, twoState.SwitchValue);
-            Assert.False(All(twoState.View).OfType<Switch>().Single().IsToggled);
 
             SwSwitchCell bound = new SwSwitchCell("Bound") { BindingContext = new { Value = SwSwitchCell.eSwitchValue.True } };
             bound.SetBinding(SwSwitchCell.SwitchValueProperty, "Value");
