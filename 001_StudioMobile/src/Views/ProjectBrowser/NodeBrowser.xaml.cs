@@ -259,7 +259,6 @@ namespace StudioMobile.Views.ProjectBrowser
                     // The crumbs were collected leaf first with Root last; reversing puts Root on the
                     // left and the current node on the right.
                     breadcrumbs.Reverse();
-                    double lastY = 0;
                     SwNodeLabel lastNodeLabel = new SwNodeLabel();
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -283,10 +282,8 @@ namespace StudioMobile.Views.ProjectBrowser
                             }
                             else
                             {
-                                // Bounds are read right after the crumb is added, before a layout
-                                // pass may have given it a position, so the scroll below targets
-                                // the crumb itself rather than this value.
-                                lastY = crumb.Bounds.Right;
+                                // The crumb itself is the scroll target: its Bounds are not laid
+                                // out yet at this point.
                                 lastNodeLabel = (SwNodeLabel)crumb;
                             }
                         }
