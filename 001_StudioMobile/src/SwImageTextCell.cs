@@ -520,7 +520,7 @@ namespace StudioMobile
         protected void SetLabelProperties(SwLabel lbl,LineProperties props)
         {
             // All three fields are copied as given, so a null FontFamily or a FontSize of 0 in
-            // props replaces the value the label already had. The color C is not applied.
+            // props replaces the value the label already had. FontColor is not applied.
             lbl.FontFamily = props.FontFamily;
             lbl.FontSize = props.FontSize;
             lbl.FontAttributes = props.FontAttributes;

@@ -18,8 +18,8 @@ namespace StudioMobile.Helpers
         /// <summary>
         /// Font Color
         /// </summary>
-        /// <value>The C.</value>
-        public Xamarin.Forms.Color C { get; set; }
+        /// <value>The font color.</value>
+        public Xamarin.Forms.Color FontColor { get; set; }
         /// <summary>
         /// Font Size
         /// </summary>
