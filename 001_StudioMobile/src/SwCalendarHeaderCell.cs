@@ -57,7 +57,7 @@ namespace StudioMobile
             base.InitializeComponents();
             // ItemTapped is read at tap time, so a handler assigned after construction still
             // receives taps.
-            _tapGestureRecognizer = new Command(delegate () {
+            _tapCommand = new Command(delegate () {
                 if (ItemTapped != null)
                 {
                     // The date string is passed as the tapped item so the handler knows which day
@@ -71,7 +71,7 @@ namespace StudioMobile
         {
             var layout = CreateMainLayout();
             // The tap is attached to the whole layout, so a tap anywhere on the header fires it.
-            layout.GestureRecognizers.Add(new TapGestureRecognizer { Command = _tapGestureRecognizer });
+            layout.GestureRecognizers.Add(new TapGestureRecognizer { Command = _tapCommand });
             HeaderLabel.FontSize = SwLabel.ReturnFontSizeFromEnum(SwLabel.eTextSize.Medium);
             HeaderLabel.TextColor = Color.White;
             HeaderLabel.HorizontalTextAlignment = TextAlignment.Center;

@@ -67,7 +67,7 @@ namespace StudioMobile
 			base.InitializeComponents();
 			// The command re-reads ItemTapped and CalendarItem on each tap, so values bound after
 			// construction are still used.
-			_tapGestureRecognizer = new Command(() => {
+			_tapCommand = new Command(() => {
 				if(ItemTapped != null)
 					ItemTapped(this, new ItemTappedEventArgs(this,CalendarItem));
 			});
@@ -84,7 +84,7 @@ namespace StudioMobile
 			layout.HorizontalOptions = LayoutOptions.FillAndExpand;
 			layout.VerticalOptions = LayoutOptions.FillAndExpand;
 
-			layout.GestureRecognizers.Add(new TapGestureRecognizer(){Command = _tapGestureRecognizer});
+			layout.GestureRecognizers.Add(new TapGestureRecognizer(){Command = _tapCommand});
 
 			if(preAdditions != null)
 				foreach(var element in preAdditions)

@@ -31,7 +31,7 @@ namespace StudioMobile
         public SwImageTextCell()
         {
             // InitializeComponents has to run before UpdateLayout, because UpdateLayout wires
-            // _tapGestureRecognizer into the tap recognizer and a null command would leave the
+            // _tapCommand into the tap recognizer and a null command would leave the
             // cell untappable.
             InitializeComponents();
             UpdateLayout();
@@ -324,7 +324,7 @@ namespace StudioMobile
             base.InitializeComponents();
             // The command reads ItemTapped when it runs, not when it is created, so handlers
             // attached after construction still fire. With no subscribers a tap does nothing.
-            _tapGestureRecognizer = new Command(() =>{
+            _tapCommand = new Command(() =>{
                 if(this.ItemTapped!=null)
                 {
                     this.ItemTapped(this,new EventArgs());
@@ -349,7 +349,7 @@ namespace StudioMobile
 
             // A new recognizer is added to each freshly built layout, so handlers are not stacked
             // across rebuilds.
-            stkLayout.GestureRecognizers.Add(new TapGestureRecognizer { Command = _tapGestureRecognizer });
+            stkLayout.GestureRecognizers.Add(new TapGestureRecognizer { Command = _tapCommand });
 
             // Order of children is fixed: preAdditions, image, text column, postAdditions.
             // Subclasses fill preAdditions and postAdditions to place views around the standard

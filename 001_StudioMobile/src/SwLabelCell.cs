@@ -99,7 +99,7 @@ namespace StudioMobile
             base.InitializeComponents();
             // A tap raises ItemTapped with the current ValueText as the item. With no handler set,
             // the tap does nothing.
-            _tapGestureRecognizer = new Command((parms) =>
+            _tapCommand = new Command((parms) =>
             {
                 if (ItemTapped != null)
                     ItemTapped(this, new ItemTappedEventArgs(this, ValueText));
@@ -174,7 +174,7 @@ namespace StudioMobile
 
             // The tap recognizer is attached to the whole row, so tapping the caption also fires
             // ItemTapped.
-            layout.GestureRecognizers.Add(new TapGestureRecognizer { Command = _tapGestureRecognizer });
+            layout.GestureRecognizers.Add(new TapGestureRecognizer { Command = _tapCommand });
             layout.Children.Add(lblLabel);
             layout.Children.Add(lblValue);
 

@@ -59,7 +59,7 @@ namespace StudioMobile
 			// OnAppearing.
 			CellImageScale = GlobalFunctions.ReturnScaleFactorForImages();
 
-			layout.GestureRecognizers.Add(new TapGestureRecognizer(){Command = _tapGestureRecognizer});
+			layout.GestureRecognizers.Add(new TapGestureRecognizer(){Command = _tapCommand});
 
 			if(preAdditions != null)
 				foreach(var element in preAdditions)

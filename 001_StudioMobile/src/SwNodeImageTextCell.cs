@@ -58,7 +58,7 @@ namespace StudioMobile {
         protected override void InitializeComponents() {
             base.InitializeComponents();
             // Row taps go to ItemTapped, separate from the action button's ActionButtonClicked.
-            _tapGestureRecognizer = new Command(() => { if (ItemTapped != null) ItemTapped(this, new EventArgs()); });
+            _tapCommand = new Command(() => { if (ItemTapped != null) ItemTapped(this, new EventArgs()); });
         }
         private void ContinueInitialization() {
             UpdateLayout();

@@ -42,7 +42,7 @@ namespace StudioMobile
 
         public object DataObject { get; set; }
 
-        protected Command _tapGestureRecognizer;
+        protected Command _tapCommand;
 
         protected SwLabel lblLabel = new SwLabel();
 
