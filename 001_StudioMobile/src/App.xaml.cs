@@ -147,13 +147,13 @@ namespace StudioMobile
             {
                 // On first run the default is saved and then still parsed below, so the result is
                 // its "fmt" part, not the whole JSON.
-                strServerSetting = "{\"type\":\"DEF\", \"ver\":1.6, \"fmt\":\"*B;EmployeeName|WorkOrderNumber;CallType,[|CustomerName|JobNumber;TaskCode,(|JobName|EventDescription|WorkOrderDescription|EventDetail\"}";
+                strServerSetting = GlobalFunctions.DefaultCalendarItemDisplay;
                 AppSettings.InsertOrUpdateRecord("CalendarItemDisplayFormat", strServerSetting);
             }
             try
             {
                 JObject oFormat = JObject.Parse(strServerSetting);
-                JObject oDefault = JObject.Parse("{\"type\":\"DEF\", \"ver\":1.6, \"fmt\":\"*B;EmployeeName|WorkOrderNumber;CallType,[|CustomerName|JobNumber;TaskCode,(|JobName|EventDescription|WorkOrderDescription|EventDetail\"}");
+                JObject oDefault = JObject.Parse(GlobalFunctions.DefaultCalendarItemDisplay);
 
                 // Only the built-in default ("DEF") is version-checked. Any other type keeps its
                 // stored "fmt" whatever its version, so user-defined formats are never replaced
@@ -166,11 +166,11 @@ namespace StudioMobile
                     if (oFormat.Value<float>("ver") < oDefault.Value<float>("ver"))
                     {
                         //We need to update our Database..
-                        AppSettings.InsertOrUpdateRecord("CalendarItemDisplayFormat", "{\"type\":\"DEF\", \"ver\":1.6, \"fmt\":\"*B;EmployeeName|WorkOrderNumber;CallType,[|CustomerName|JobNumber;TaskCode,(|JobName|EventDescription|WorkOrderDescription|EventDetail\"}");
-                        // This must equal the "fmt" of the default JSON. The same default appears
-                        // in several places here; changing it means changing every copy and
-                        // raising "ver", or older stored defaults will not be replaced.
-                        strServerSetting = "*B;EmployeeName|WorkOrderNumber;CallType,[|CustomerName|JobNumber;TaskCode,(|JobName|EventDescription|WorkOrderDescription|EventDetail";
+                        AppSettings.InsertOrUpdateRecord("CalendarItemDisplayFormat", GlobalFunctions.DefaultCalendarItemDisplay);
+                        // DefaultCalendarFormat is the "fmt" of DefaultCalendarItemDisplay; changing
+                        // the default means raising its "ver", or older stored defaults will not be
+                        // replaced.
+                        strServerSetting = GlobalFunctions.DefaultCalendarFormat;
                     }
                     else
                     {
@@ -184,8 +184,8 @@ namespace StudioMobile
             }
             catch (Exception)
             {
-                AppSettings.InsertOrUpdateRecord("CalendarItemDisplayFormat", "{\"type\":\"DEF\", \"ver\":1.6, \"fmt\":\"*B;EmployeeName|WorkOrderNumber;CallType,[|CustomerName|JobNumber;TaskCode,(|JobName|EventDescription|WorkOrderDescription|EventDetail\"}");
-                strServerSetting = "*B;EmployeeName|WorkOrderNumber;CallType,[|CustomerName|JobNumber;TaskCode,(|JobName|EventDescription|WorkOrderDescription|EventDetail";
+                AppSettings.InsertOrUpdateRecord("CalendarItemDisplayFormat", GlobalFunctions.DefaultCalendarItemDisplay);
+                strServerSetting = GlobalFunctions.DefaultCalendarFormat;
             }
             // Holds only the format string, never the JSON wrapper.
             CurrentAppInfo.CalendarDisplayFormat = strServerSetting;

@@ -26,7 +26,7 @@ namespace StudioMobile.ViewModels
 			this.EventTitle = strTitle;
 			this.EventDescription = strDesc;
 			this.ItemStatus = eStatus;
-			this.BackgroundColor = "#FFFFE0";
+			this.BackgroundColor = BackgroundColors.Unconfirmed;
 		}
 
 		public ItemViewModel(ItemViewModel item)
@@ -76,17 +76,17 @@ namespace StudioMobile.ViewModels
 			switch(status)
 			{
 			case CalendarItemStatus.Confirmed:
-				return isAltColor ? "#B3F1B3" : "#90EE90";
+				return isAltColor ? BackgroundColors.ConfirmedLight : BackgroundColors.Confirmed;
 			case CalendarItemStatus.Completed:
-				return isAltColor ? "#D0ECF5" : "#ADD8E6";
+				return isAltColor ? BackgroundColors.CompletedLight : BackgroundColors.Completed;
 			case CalendarItemStatus.Canceled:
-				return isAltColor ? "#FCCB8C" : "#F4B666";
+				return isAltColor ? BackgroundColors.CanceledLight : BackgroundColors.Canceled;
 			case CalendarItemStatus.STRLogged:
-				return isAltColor ? "#43CEFD" : "#00BFFF";
+				return isAltColor ? BackgroundColors.STRLoggedLight : BackgroundColors.STRLogged;
 			case CalendarItemStatus.WOReconciled:
-				return isAltColor ? "#F89DF8" : "#EE82EE";
+				return isAltColor ? BackgroundColors.WOReconciledLight : BackgroundColors.WOReconciled;
 			default:
-				return isAltColor ? "#FFFFF4" : "#FFFFE0";
+				return isAltColor ? BackgroundColors.UnconfirmedLight : BackgroundColors.Unconfirmed;
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace StudioMobile.ViewModels
 		public ItemViewModel(SwQtDynamicObject dataObject, List<UserListItem> availableUsers)
 			: this()
 		{
-			this.BackgroundColor = "#FFFFE0";
+			this.BackgroundColor = BackgroundColors.Unconfirmed;
 			try
 			{
 				this.EventID = GlobalFunctions.ReturnLongDataFromListItem (dataObject, "EventID", -1);
@@ -170,7 +170,7 @@ namespace StudioMobile.ViewModels
 				this.EventDateTime = DateTime.Parse (GlobalFunctions.ReturnDataFromListItem (dataObject, "EventDateTime", "1900-01-01"));
 				this.ItemTime = this.EventDateTime.ToString ("HH:mm:ss");
 				// Midnight is taken to mean no time was set, so no time is shown.
-				if (this.ItemTime == "00:00:00") {
+				if (this.ItemTime == GlobalFunctions.EmptyTime) {
 					this.ItemTime = "";
 				}
 				this.EventTitle = GlobalFunctions.ReturnDataFromListItem (dataObject, "EventTitle", "");
