@@ -43,7 +43,7 @@ namespace StudioMobile
             GlobalFunctions.CurrentDebugLogs.AddRecord("Main Page Loaded");
             imgStudio.Source = GlobalFunctions.LoadImage("StudioLogo");
             imgStudio.ScaleTo(GlobalFunctions.ReturnScaleFactorForImages());
-            imgStudio.Margin = new Thickness(0, 8, 0, Device.RuntimePlatform == "iOS" ? 15 : 15);
+            imgStudio.Margin = new Thickness(0, 8, 0, 15);
             // Each tap on the logo counts toward the four-tap developer-mode toggle.
             imgStudio.GestureRecognizers.Add(new TapGestureRecognizer {Command = new Command(delegate ()
             {
@@ -67,7 +67,7 @@ namespace StudioMobile
                 var root = new TableRoot();
                 var section = new TableSection();
                 
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                     section.Add(new SwLabelCell { Height = 15 });
 
                 if (App.Permissions.HasScheduleModule)

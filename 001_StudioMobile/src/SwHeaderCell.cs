@@ -49,7 +49,7 @@ namespace StudioMobile
 
 			// Both branches use the same text color; only non-Android platforms also make the text
 			// bold.
-			if(Device.RuntimePlatform == "Android")
+			if(Device.RuntimePlatform == Device.Android)
 			{
 				lblLabel.TextColor = GlobalFunctions.GetColorFromResourceDictionary("HeaderText", "#FFFFFF");
 			}

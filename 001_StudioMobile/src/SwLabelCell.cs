@@ -109,7 +109,7 @@ namespace StudioMobile
         protected override void UpdateLayout()
         {
             lblLabel.TextColor = Color.Black;
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 lblLabel.VerticalOptions = LayoutOptions.FillAndExpand;
                 lblValue.VerticalOptions = LayoutOptions.FillAndExpand;

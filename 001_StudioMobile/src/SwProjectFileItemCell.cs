@@ -177,7 +177,7 @@ namespace StudioMobile
             // DateTime.MinValue means no date, and the label is left empty. The property default
             // is in 1900, not MinValue, so it is still shown unless a caller sets MinValue. The
             // format gives month/day/year with a 12-hour clock and AM/PM.
-            lblFileProjectModified.Text = (FileProjectModified != DateTime.MinValue ? (ChangeLayoutOnTablets == true && Device.Idiom == TargetIdiom.Tablet ? "" : AppResources.lblLastModified) + FileProjectModified.ToString("M/d/yyyy h:mm tt") : "");
+            lblFileProjectModified.Text = (FileProjectModified != DateTime.MinValue ? (ChangeLayoutOnTablets == true && Device.Idiom == TargetIdiom.Tablet ? "" : AppResources.lblLastModified) + FileProjectModified.ToString(DateTimeExtensions.DISPLAY_FORMAT) : "");
 
             if (CellContentType == ContentType.File)
             {

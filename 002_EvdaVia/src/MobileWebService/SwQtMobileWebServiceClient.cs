@@ -10,9 +10,9 @@ namespace EvdaVia.MobileWebService
         {
             var binding = new BasicHttpBinding(BasicHttpSecurityMode.Transport)
             {
-                MaxReceivedMessageSize = 2147483647,
-                MaxBufferSize = 2147483647,
-                MaxBufferPoolSize = 2147483647,
+                MaxReceivedMessageSize = int.MaxValue,
+                MaxBufferSize = int.MaxValue,
+                MaxBufferPoolSize = int.MaxValue,
                 OpenTimeout = new System.TimeSpan(0, 1, 0),
                 CloseTimeout = new System.TimeSpan(0, 1, 0),
                 ReceiveTimeout = new System.TimeSpan(0, 10, 0),

@@ -33,7 +33,7 @@ namespace StudioMobile.Views.Equipment
 			lstEquipmentItems.ItemTapped += ShowEquipmentItem;
 			// On iOS the picker selection only takes effect when the load button is pressed. Other
 			// platforms reload as soon as the selection changes.
-			if (Device.RuntimePlatform == "iOS")
+			if (Device.RuntimePlatform == Device.iOS)
 			{
 				btnLoad.Clicked += UnfocusedPicker;
 			}

@@ -55,7 +55,7 @@ namespace Xamarin.Forms
 
         public SwContentPage()
         {
-            if(Device.RuntimePlatform == "iOS")
+            if(Device.RuntimePlatform == Device.iOS)
             {
                 // this editing is due to iOS7 not pushing our page down upon display as with Android and
                 // UWP platforms. Changing this causes errors in the Android/UWP handling
