@@ -24,11 +24,7 @@ namespace EvdaVia {
                     if (!String.IsNullOrEmpty(ex.InnerException.StackTrace)) strReturn += Environment.NewLine + "Stack Trace:" + Environment.NewLine + ex.InnerException.StackTrace;
                 }
             }
-            catch (Exception ex1) {
-                string strType = "";
-                if (!String.IsNullOrEmpty(ex1.Message)) strType += ex1.Message;
-                if (!String.IsNullOrEmpty(ex1.Source)) strType += Environment.NewLine + "Source:" + Environment.NewLine + ex1.Source;
-                if (!String.IsNullOrEmpty(ex1.StackTrace)) strType += Environment.NewLine + "Stack Trace:" + Environment.NewLine + ex1.StackTrace;
+            catch (Exception) {
             }
             return strReturn;
         }

@@ -884,21 +884,8 @@ namespace StudioMobile.Helpers
                     }
                 }
             }
-            catch (Exception ex2)
+            catch (Exception)
             {
-                string strMessage2 = "";
-                if (!string.IsNullOrEmpty(ex2.Message))
-                {
-                    strMessage2 = strMessage2 + ex2.Message;
-                }
-                if (!string.IsNullOrEmpty(ex2.Source))
-                {
-                    strMessage2 = strMessage2 + Environment.NewLine + "Source:" + Environment.NewLine + ex2.Source;
-                }
-                if (!string.IsNullOrEmpty(ex2.StackTrace))
-                {
-                    strMessage2 = strMessage2 + Environment.NewLine + "Stack Trace:" + Environment.NewLine + ex2.StackTrace;
-                }
             }
             return strMessage;
         }
