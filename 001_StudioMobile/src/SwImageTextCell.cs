@@ -493,7 +493,7 @@ namespace StudioMobile
             // 75.
             if (this.HeightRequested > 0)
             {
-                this.Height = (double)this.HeightRequested;
+                this.Height = this.HeightRequested;
             }
             else
             {
@@ -501,13 +501,6 @@ namespace StudioMobile
             }
             
             this.View = stkLayout;
-
-            if (this.Parent != null)
-            {
-                var tmp = this.Parent.GetType();
-
-                var swTbl = typeof(SwTableView);
-            }
 
 
         }

@@ -307,7 +307,6 @@ namespace StudioMobile
 							mDistinctItems.Add(strItem);
 						}
 					}
-					mDistinctItems = null;
 
 					if (!string.IsNullOrEmpty(strInitialValue))
 					{
@@ -335,11 +334,11 @@ namespace StudioMobile
 				// Expected format is "key|value;key|value", for example "01|Cash;02|Card" shows 01
 				// and 02 with DataValue Cash or Card. Entries without exactly one '|' are skipped,
 				// and keys must be unique.
-				var lstPickerData = this.ItemsSource.Split(Convert.ToChar(";")).ToList();
+				var lstPickerData = this.ItemsSource.Split(';').ToList();
 
 				foreach (var strPickerData in lstPickerData)
 				{
-					var lstPickerItem = strPickerData.Split(Convert.ToChar("|")).ToList();
+					var lstPickerItem = strPickerData.Split('|').ToList();
 					if (lstPickerItem.Count == 2)
 						dicItems.Add(lstPickerItem[0], lstPickerItem[1]);
 				}

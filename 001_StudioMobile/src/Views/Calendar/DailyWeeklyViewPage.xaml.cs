@@ -359,7 +359,6 @@ namespace StudioMobile.Views.Calendar
 				return;
 			}
 
-			ItemViewModel selItem = (ItemViewModel)e.Item;
 			await Navigation.PushAsync (new DetailViewPage ((ItemViewModel)e.Item, true));
 		}
 

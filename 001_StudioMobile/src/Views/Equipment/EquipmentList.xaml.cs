@@ -29,7 +29,7 @@ namespace StudioMobile.Views.Equipment
 			GlobalFunctions.CurrentDebugLogs.AddRecord( new LogRecord ($"{PageName}: Page Initialization") );
 			InitializeComponent ();
 			// Other Setup
-			((ItemsView<Cell>)lstEquipmentItems).ItemsSource = App.CurrentData.EquipmentData;
+			lstEquipmentItems.ItemsSource = App.CurrentData.EquipmentData;
 			lstEquipmentItems.ItemTapped += ShowEquipmentItem;
 			// On iOS the picker selection only takes effect when the load button is pressed. Other
 			// platforms reload as soon as the selection changes.
@@ -222,7 +222,7 @@ namespace StudioMobile.Views.Equipment
 
 			long eqListId;
 			// If EqListID does not parse, eqListId stays 0 and the query uses that value.
-			long.TryParse (Convert.ToString (selectedServiceAgreement.GetValueForKey("EqListID")), out eqListId);
+			long.TryParse (selectedServiceAgreement.GetValueForKey("EqListID"), out eqListId);
 			// Equipment items are loaded simply by getting data where the EqListID = the selected Service Agreement's EqListID.  Hierarchy is built that way!
 			await DataFunctions.LoadDynamicDataDynamicProperty ($"SELECT A.*, COALESCE(B.SiteName, '') AS \"SiteName\" FROM [EqListItems] A "
 				+ $"LEFT JOIN [CustomerSites] B ON A.OverrideCustomerSiteID=B.CustomerSiteID "

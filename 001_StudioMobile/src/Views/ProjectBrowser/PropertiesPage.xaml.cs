@@ -82,7 +82,7 @@ namespace StudioMobile.Views.ProjectBrowser
                         }
                         tbl.Add(new SwLabelCell(item.PropertyName, item.PropertyValue));
                     }
-                    ((TableRoot)newRoot).Add(tbl);
+                    newRoot.Add(tbl);
                 }
                 else
                 {

@@ -167,7 +167,7 @@ namespace StudioMobile.Views.Settings
 
         private void EdtWebServicePort_TextChanged(object sender, EventArgs e)
         {
-            TextChangedEventArgs a = (TextChangedEventArgs)(object)e;
+            TextChangedEventArgs a = (TextChangedEventArgs)e;
 
             // Only a real change of text updates the working copy and marks the page changed. An
             // event with identical old and new text is ignored.
@@ -180,7 +180,7 @@ namespace StudioMobile.Views.Settings
 
         private void EdtCustomerAccountNumber_TextChanged(object sender, EventArgs e)
         {
-            TextChangedEventArgs a = (TextChangedEventArgs)(object)e;
+            TextChangedEventArgs a = (TextChangedEventArgs)e;
 
             if (a.OldTextValue != a.NewTextValue)
             {
@@ -191,7 +191,7 @@ namespace StudioMobile.Views.Settings
 
         private void EdtWebServiceAddr_TextChanged(object sender, EventArgs e)
         {
-            TextChangedEventArgs a = (TextChangedEventArgs)(object)e;
+            TextChangedEventArgs a = (TextChangedEventArgs)e;
 
             if (a.OldTextValue != a.NewTextValue)
             {
