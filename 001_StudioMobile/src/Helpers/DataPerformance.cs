@@ -180,7 +180,7 @@ namespace StudioMobile.Helpers
             tsWCF = TimeSpan.MinValue;
         }
 
-        public string GetPerformaceInfo ()
+        public string GetPerformanceInfo ()
         {
             var ret = string.Format ("WCF Download: {0} s{1}", GetWCF (false).ToString (), Environment.NewLine) +
                       string.Format ("Sort Data: {0} s{1}", GetSort (false).ToString (), Environment.NewLine) +

@@ -125,7 +125,7 @@ namespace StudioMobile.Views.Calendar
 
 				if (GlobalFunctions.IsDeveloper) {
 					this.lblCurrentUser.GestureRecognizers.Add (new TapGestureRecognizer () {Command = new Command (() => {
-							DisplayAlert("Performance Data", perfData.GetPerformaceInfo(), "OK");
+							DisplayAlert("Performance Data", perfData.GetPerformanceInfo(), "OK");
 						})
 					});
 				}

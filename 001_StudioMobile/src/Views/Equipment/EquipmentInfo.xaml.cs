@@ -172,7 +172,7 @@ namespace StudioMobile.Views.Equipment
 			}
 		}
 
-		private async void PkcCategoryA_SelectedItemChanged(object sender, EventArgs e)
+		private async void PckCategoryA_SelectedItemChanged(object sender, EventArgs e)
 		{
 			if (this.IsLoading == false)
 			{
@@ -239,7 +239,7 @@ namespace StudioMobile.Views.Equipment
 						// These handlers are attached only after both fill calls have started, and
 						// IsLoading stays true until the table is built. Selections made while
 						// filling therefore do not count as user edits.
-						pckCategoryA.SelectedItemChanged += PkcCategoryA_SelectedItemChanged;
+						pckCategoryA.SelectedItemChanged += PckCategoryA_SelectedItemChanged;
 						pckCategoryB.SelectedItemChanged += PickerItemSelectorChanged;
 
 						tbsCat.Add(pckCategoryA);

@@ -163,7 +163,7 @@ namespace StudioMobile.Views.Equipment
 			// top-level item, which takes the next running number.
 			if (newEq.ParentID > 0)
 			{
-				int typItems = currentItems.Where (x => x.ParentID == newEq.ParentID).Count ();
+				int siblingCount = currentItems.Where (x => x.ParentID == newEq.ParentID).Count ();
 				EquipmentItem parentItem = currentItems.FirstOrDefault (x => x.ItemID == newEq.ParentID);
 				// If the parent has not been read yet, the child keeps no ItemNum and its own
 				// catalog and category values.
@@ -180,7 +180,7 @@ namespace StudioMobile.Views.Equipment
 					// Child numbers come from the parent's number plus one more than the siblings
 					// already read, so a third child of item "2" becomes "2.3". This works because
 					// the query orders by ParentItemID, so a parent is added before its children.
-					newEq.ItemNum = $"{parentItem.ItemNum}.{typItems + 1}";
+					newEq.ItemNum = $"{parentItem.ItemNum}.{siblingCount + 1}";
 				}
 			} else {
 				newEq.ItemNum = currentItemNum.ToString();
